@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AnimatorEvent : MonoBehaviour {
+	[SerializeField] PlayerController controller;
+	public void ClimbUp() {
+		controller.ClimbUp();
+	}
+}
