@@ -32,7 +32,7 @@ public class LangSwitch : MonoBehaviour {
 
     private void Awake() {
         // A saved choice takes precedence over the system language, and unsupported system
-        // languages fall back to English. The index is not saved here.
+        // languages fall back to English. ChangeLanguage saves the index.
         if (PlayerPrefs.HasKey("Language")) {
             languageIndex = PlayerPrefs.GetInt("Language");
         } else {
@@ -70,6 +70,7 @@ public class LangSwitch : MonoBehaviour {
         if (languageIndex < 0 || languageIndex > 4) {
             languageIndex = 0;
         }
+        PlayerPrefs.SetInt("Language", languageIndex);
         langImage.sprite = flags[languageIndex];
         UpdateLanguage();
     }

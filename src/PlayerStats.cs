@@ -58,9 +58,9 @@ public class PlayerStats : MonoBehaviour {
     public float Health {
         get { return healthValue; }
         set {
-            // Any decrease is made larger by DefenceValue/100 before clamping; e.g. a 0.05 hit
-            // with DefenceValue 10 takes 0.15.
-            if (value < healthValue) { value -= inventory.DefenceValue / 100f; }
+            // Any decrease is reduced by DefenceValue percent before clamping; e.g. a 0.05 hit
+            // with DefenceValue 10 takes 0.045.
+            if (value < healthValue) { value = healthValue - (healthValue - value) * (1f - inventory.DefenceValue / 100f); }
             healthValue = Mathf.Clamp(value, 0, 1);
             healthLevel.fillAmount = healthValue;
             Color c = blood.color;

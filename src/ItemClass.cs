@@ -1,0 +1,10 @@
+/// <summary>
+/// Crafting tab an item is listed under.
+/// </summary>
+public enum ItemClass
+{
+	Components,
+	Tools,
+	Build,
+	Equipment
+}

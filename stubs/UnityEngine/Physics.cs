@@ -1,0 +1,159 @@
+// Stand-in for Unity's physics: raycasts against the world bounding boxes of active, enabled colliders;
+// rigidbodies keep their state and the fixed step moves them by velocity and gravity, a falling one
+// landing on the solid collider below it. No contact detection: the host sends the collision messages.
+
+namespace UnityEngine
+{
+	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+	public struct RaycastHit
+	{
+		public Vector3 point;
+		public float distance;
+		public Collider collider;
+		public Transform transform => collider == null ? null : collider.transform;
+	}
+
+	public static class Physics
+	{
+		public const int DefaultRaycastLayers = ~(1 << 2);
+		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+			=> Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+
+		// The nearest hit; like Unity, a collider the ray starts inside is not hit.
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			hitInfo = default;
+			bool found = false;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+				if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, out RaycastHit h, maxDistance) && (!found || h.distance < hitInfo.distance))
+				{
+					hitInfo = h;
+					found = true;
+				}
+			return found;
+		}
+
+		public static void Simulate(float step)
+		{
+			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
+			{
+				if (rb.isKinematic) continue;
+				if (rb.useGravity) rb.velocity += gravity * step;
+				Vector3 move = rb.velocity * step;
+				if (move.y < 0) move.y = Landing(rb, move.y);
+				rb.transform.position += move;
+			}
+		}
+
+		// The one contact kept: a falling body with a solid collider stops on top of a solid collider below it.
+		static float Landing(Rigidbody rb, float fall)
+		{
+			Collider own = System.Array.Find(rb.GetComponents<Collider>(), c => !c.isTrigger && c.enabled);
+			if (own == null) return fall;
+			Bounds b = own.bounds;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if (c.isTrigger || !c.enabled || c.GetComponentInParent<Rigidbody>() == rb) continue;
+				Bounds o = c.bounds;
+				if (o.max.y <= b.min.y + 0.001f && o.max.y > b.min.y + fall && b.max.x > o.min.x && b.min.x < o.max.x && b.max.z > o.min.z && b.min.z < o.max.z)
+				{
+					fall = o.max.y - b.min.y;
+					rb.velocity.y = 0;
+				}
+			}
+			return fall;
+		}
+	}
+
+	public abstract class Collider : Component
+	{
+		public bool enabled = true;
+		public bool isTrigger;
+
+		protected abstract Bounds LocalBounds { get; }
+
+		// The local box's eight corners through the transform.
+		public Bounds bounds
+		{
+			get
+			{
+				Bounds l = LocalBounds, w = new Bounds(transform.TransformPoint(l.min), Vector3.zero);
+				for (int i = 0; i < 8; i++)
+					w.Encapsulate(transform.TransformPoint(new Vector3((i & 1) == 0 ? l.min.x : l.max.x, (i & 2) == 0 ? l.min.y : l.max.y, (i & 4) == 0 ? l.min.z : l.max.z)));
+				return w;
+			}
+		}
+
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			hitInfo = default;
+			Bounds b = bounds;
+			if (!enabled || !gameObject.activeInHierarchy || b.Contains(ray.origin) || !b.IntersectRay(ray, out float d) || d > maxDistance)
+				return false;
+			hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = this };
+			return true;
+		}
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+		protected override Bounds LocalBounds => new Bounds(center, size);
+	}
+
+	// Its shape is the bounds of its mesh: the one set, else the MeshFilter's (as Unity assigns it).
+	public class MeshCollider : Collider
+	{
+		public bool convex;
+		public Mesh sharedMesh;
+
+		protected override Bounds LocalBounds
+		{
+			get
+			{
+				Mesh m = sharedMesh;
+				if (m == null && GetComponent<MeshFilter>() != null) m = GetComponent<MeshFilter>().sharedMesh;
+				return m == null ? new Bounds() : m.bounds;
+			}
+		}
+	}
+
+	// Forces change the velocity at once (Force and Acceleration over one fixed step); no rotation is simulated.
+	public class Rigidbody : Component
+	{
+		public float mass = 1;
+		public bool isKinematic;
+		public bool useGravity = true;
+		public Vector3 velocity;
+		public Vector3 centerOfMass;
+
+		public Vector3 position { get => transform.position; set => transform.position = value; }
+		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+		public void MovePosition(Vector3 position) => this.position = position;
+		public void MoveRotation(Quaternion rot) => rotation = rot;
+
+		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+		{
+			if (isKinematic) return;
+			if (mode == ForceMode.Force || mode == ForceMode.Impulse) force /= mass;
+			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) force *= Time.fixedDeltaTime;
+			velocity += force;
+		}
+
+		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
+
+		public Vector3 GetPointVelocity(Vector3 worldPoint) => velocity;
+	}
+
+	public class Collision
+	{
+		public Collision(Collider collider) { this.collider = collider; }
+		public Collider collider { get; }
+		public GameObject gameObject => collider.gameObject;
+		public Transform transform => collider.transform;
+	}
+}

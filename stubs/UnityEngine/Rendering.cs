@@ -1,0 +1,203 @@
+// Stand-in for Unity's animation, audio, camera and rendering components: plain state holders, nothing
+// is drawn or heard. Meshes keep vertices and triangles so combining and bounds are real.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public struct AnimatorStateInfo
+	{
+		public int fullPathHash;
+	}
+
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+		AnimatorStateInfo state;
+
+		public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
+		public void SetBool(string name, bool value) => bools[name] = value;
+		public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0;
+		public void SetFloat(string name, float value) => floats[name] = value;
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
+
+		// A short name is taken as a state of the base layer.
+		public void Play(string stateName) => state.fullPathHash = StringToHash(stateName.Contains('.') ? stateName : "Base Layer." + stateName);
+		public void Play(int stateNameHash, int layer, float normalizedTime) => state.fullPathHash = stateNameHash;
+
+		// FNV-1a over the UTF-16 characters.
+		public static int StringToHash(string name)
+		{
+			uint h = 2166136261;
+			foreach (char c in name) h = (h ^ c) * 16777619;
+			return (int)h;
+		}
+	}
+
+	public class AnimationClip : Object { }
+
+	public class AnimationState
+	{
+		public string name;
+		public float speed = 1;
+	}
+
+	public class Animation : Behaviour
+	{
+		public AnimationClip clip;
+		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		string playing;
+
+		public AnimationState this[string name] => states.TryGetValue(name, out AnimationState s) ? s : states[name] = new AnimationState { name = name };
+
+		public bool Play(string animation)
+		{
+			playing = animation;
+			return true;
+		}
+
+		public bool IsPlaying(string name) => enabled && playing == name;
+	}
+
+	public class AudioClip : Object
+	{
+		public float length;
+	}
+
+	// A one-shot counts as playing for its clip's length of game time.
+	public class AudioSource : Behaviour
+	{
+		float until = float.NegativeInfinity;
+		public bool isPlaying => enabled && Time.time < until;
+
+		public void PlayOneShot(AudioClip clip)
+		{
+			if (enabled && gameObject.activeInHierarchy) until = Math.Max(until, Time.time + clip.length);
+		}
+	}
+
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+	public class Camera : Behaviour
+	{
+		public int cullingMask = -1;
+		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
+
+		// The first enabled camera tagged "MainCamera", else null, as in Unity.
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera c in FindObjectsOfType<Camera>())
+					if (c.enabled && c.gameObject.tag == "MainCamera") return c;
+				return null;
+			}
+		}
+	}
+
+	public static class RenderSettings
+	{
+		public static float fogStartDistance = 0, fogEndDistance = 300;
+		public static Color fogColor = new Color(0.5f, 0.5f, 0.5f);
+	}
+
+	public class TextMesh : Component
+	{
+		public string text = "";
+	}
+
+	public class Sprite : Object { }
+
+	public class Material : Object { }
+
+	// material hands out the shared material (no per-renderer copy).
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material[] sharedMaterials = new Material[0];
+
+		public Material sharedMaterial
+		{
+			get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
+			set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; }
+		}
+
+		public Material material { get => sharedMaterial; set => sharedMaterial = value; }
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public class LineRenderer : Renderer
+	{
+		[SerializeField] private Vector3[] positions = new Vector3[2];
+		public void SetPosition(int index, Vector3 position) => positions[index] = position;
+		public Vector3 GetPosition(int index) => positions[index];
+	}
+
+	public class MeshFilter : Component
+	{
+		public Mesh sharedMesh;
+	}
+
+	public struct CombineInstance
+	{
+		public Mesh mesh;
+		public Matrix4x4 transform;
+	}
+
+	public class Mesh : Object
+	{
+		public Vector3[] vertices = new Vector3[0];
+		public int[] triangles = new int[0];
+
+		public Bounds bounds
+		{
+			get
+			{
+				Bounds b = new Bounds(vertices.Length > 0 ? vertices[0] : Vector3.zero, Vector3.zero);
+				foreach (Vector3 v in vertices) b.Encapsulate(v);
+				return b;
+			}
+		}
+
+		// Joins the meshes into this one, each vertex moved by its instance's matrix.
+		public void CombineMeshes(CombineInstance[] combine)
+		{
+			List<Vector3> v = new List<Vector3>();
+			List<int> t = new List<int>();
+			foreach (CombineInstance c in combine)
+			{
+				if (c.mesh == null) continue;
+				int first = v.Count;
+				foreach (Vector3 p in c.mesh.vertices) v.Add(c.transform.MultiplyPoint3x4(p));
+				foreach (int i in c.mesh.triangles) t.Add(first + i);
+			}
+			vertices = v.ToArray();
+			triangles = t.ToArray();
+		}
+	}
+
+	[Serializable]
+	public struct GradientColorKey
+	{
+		public Color color;
+		public float time;
+		public GradientColorKey(Color col, float time) { color = col; this.time = time; }
+	}
+
+	[Serializable]
+	public struct GradientAlphaKey
+	{
+		public float alpha, time;
+		public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
+	}
+
+	[Serializable]
+	public class Gradient
+	{
+		public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
+		public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
+	}
+}
