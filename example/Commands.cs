@@ -84,7 +84,8 @@ public static class Commands
 				PhotonNetwork.AddRemoteRoom(a, new ExitGames.Client.Photon.Hashtable { { "name", a }, { "map", "remote-" + a } });
 				return "room " + a + " is open";
 			case "player+":
-				PhotonNetwork.RemotePlayerJoins(a);
+				// Set as that client's PhotonManager would before joining.
+				PhotonNetwork.RemotePlayerJoins(a).SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "Skin", 1 }, { "CanBuild", false }, { "CanDestroy", false } });
 				return a + " joined";
 			case "player-":
 				PhotonNetwork.RemotePlayerLeaves(a);
@@ -190,12 +191,17 @@ public static class Commands
 		return new PointerEventData(EventSystem.current) { pointerPress = go, clickCount = clicks, position = go.transform.position };
 	}
 
-	/// <summary>The object itself or its nearest parent with a handler, as the event system passes events up.</summary>
-	static GameObject Receiver<T>(GameObject go)
+	/// <summary>
+	/// The object itself or its nearest parent with a handler, as the event system passes events up; if none
+	/// and not required, the object (a drag let go over the world).
+	/// </summary>
+	static GameObject Receiver<T>(GameObject go, bool required = true)
 	{
 		for (Transform t = Shown(go).transform; t != null; t = t.parent)
 			if (t.GetComponents<MonoBehaviour>().Any(m => m is T || typeof(T) == typeof(IPointerClickHandler) && m is Button))
 				return t.gameObject;
+		if (!required)
+			return go;
 		throw new InvalidOperationException(go.name + " takes no " + typeof(T).Name.Substring(1).Replace("Handler", ""));
 	}
 
@@ -235,7 +241,7 @@ public static class Commands
 	static string Drag(GameObject go, GameObject target)
 	{
 		go = Receiver<IBeginDragHandler>(go);
-		target = Receiver<IDropHandler>(target);
+		target = Receiver<IDropHandler>(target, false);
 		PointerEventData data = Data(go, 0);
 		data.pointerDrag = go;
 		Call<IBeginDragHandler>(go, h => h.OnBeginDrag(data));

@@ -76,6 +76,8 @@ namespace Firebase.Auth
 		{
 			JsonObject accounts = LocalStore.Read(Accounts);
 			email = email.ToLowerInvariant();
+			if (!System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+				return Fail("The email address is badly formatted.");
 			if (accounts[email] != null)
 				return Fail("The email address is already in use by another account.");
 			return Add(accounts, email, password, null);

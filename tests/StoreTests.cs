@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class StoreTests : Harness
+{
+	[Fact]
+	public void RestorePurchasesRunsOnlyOnIOS()
+	{
+		Run("click GooglePlay");
+		TextWriter was = Console.Out;
+		RuntimePlatform platform = Application.platform;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try
+		{
+			Application.platform = RuntimePlatform.Android;
+			Run("click Restore");
+			Assert.Contains("RestorePurchases FAIL. Not supported on this platform. Current = Android", output.ToString());
+			Application.platform = RuntimePlatform.IPhonePlayer;
+			Run("click Restore");
+		}
+		finally
+		{
+			Console.SetOut(was);
+			Application.platform = platform;
+		}
+		Assert.Contains("RestorePurchases continuing: True", output.ToString());
+	}
+
+	/// <summary>No screen of the game offers it: the test makes the call a store button would.</summary>
+	[Fact]
+	public void NonConsumablePurchaseIsDelivered()
+	{
+		FakeStore.Paying = true;
+		int delivered = 0;
+		IAPManager.instance.BuyNonConsumable(0, () => delivered++);
+		Assert.Equal(1, delivered);
+	}
+
+	/// <summary>The paid craft (Axe III from the tooltip), the resource pack and the paid resurrection.</summary>
+	static void BuyAll()
+	{
+		Run("click CraftingButton", "click ToolsContainer/CraftItem/Icon#3", "click CraftPaidButton", "click CraftCloseButton", "wait 1");
+		Run("click RewardButton", "click BuyResourcesButton", "click RewardCloseButton");
+		Stats.Health = 0;
+		Run("click PaidResurrectButton");
+	}
+
+	[Fact]
+	public void PaidPurchasesAreDelivered()
+	{
+		StartGame();
+		FakeStore.Paying = true;
+		BuyAll();
+		Assert.Equal(1, Bag.GetItemCount("Axe3"));
+		Assert.Equal(700, Bag.GetItemCount("Wood"));
+		Assert.Equal(999, Bag.GetItemCount("Leaves"));
+		Assert.False(Stats.IsDeath);
+		Assert.Equal(1f, Stats.Health);
+		Assert.Equal(1f, Stats.Thirst);
+		Assert.False(Find("DeathPanel").activeSelf);
+	}
+
+	[Fact]
+	public void UnpaidPurchasesAreRefusedAndDeliverNothing()
+	{
+		StartGame();
+		BuyAll();
+		Assert.Equal(0, Bag.GetItemCount("Axe3"));
+		Assert.Equal(0, Bag.GetItemCount("Wood"));
+		Assert.True(Stats.IsDeath);
+		Assert.Equal(0f, Stats.Health);
+		Assert.True(Find("DeathPanel").activeSelf);
+	}
+}
