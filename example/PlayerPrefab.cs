@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using static Build;
 
 /// <summary>
 /// The "Player" prefab as the editor would save it: the body with its scripts, the man and woman
@@ -56,6 +57,9 @@ public static class PlayerPrefab
 		cam.transform.localPosition = new Vector3(0, 0.6f, -2.5f);
 		cam.transform.localRotation = Quaternion.Euler(20, 0, 0);
 		Set(cam.GetComponent<Underwater>(), "fogStart", 0f, "fogEnd", 15f, "underwaterMask", (LayerMask)~(1 << 4));
+		// The rain over the local player: it keeps its offset in the world while the player turns.
+		GameObject rain = Build.Node("Rain", r, typeof(RainFollow));
+		rain.transform.localPosition = new Vector3(0, 10f, 0);
 		Transform headMan = man.transform.GetChild(0), headWoman = woman.transform.GetChild(0);
 		Set(camRig.GetComponent<CameraHandler>(), "characterProperties", Properties, "cameraTransform", cam.transform, "headMan", headMan,
 			"headWoman", headWoman, "thirdPersonOffset", cam.transform.localPosition, "aimingOffset", new Vector3(0.5f, 0.3f, -1.5f));
@@ -125,7 +129,7 @@ public static class PlayerPrefab
 		Set(pc, "characterProperties", Properties, "playerStats", root.GetComponent<PlayerStats>(), "groundLayers", (LayerMask)1,
 			"manObject", man, "womanObject", woman, "headMan", headMan, "headWoman", headWoman, "worldTarget", worldTarget);
 		Set(root.GetComponent<PlayerSetup>(), "localComponents", new Behaviour[] { camRig.GetComponent<CameraHandler>(), root.GetComponent<PlayerStats>() },
-			"localObjects", new[] { canvas, cam }, "character1", new[] { man }, "character2", new[] { woman }, "nickname", nick, "trigger", cols[1]);
+			"localObjects", new[] { canvas, cam, rain }, "character1", new[] { man }, "character2", new[] { woman }, "nickname", nick, "trigger", cols[1]);
 		Set(root.GetComponent<Tools>(), "playerCamera", cam.GetComponent<Camera>(), "hitDistance", 8f, "hitMask", (LayerMask)hitMask);
 		Set(inv, "hitMask", (LayerMask)hitMask);
 
@@ -174,11 +178,4 @@ public static class PlayerPrefab
 		return list.ToArray();
 	}
 
-	/// <summary>Sets serialized fields by name/value pairs.</summary>
-	public static T Set<T>(T target, params object[] pairs)
-	{
-		for (int i = 0; i < pairs.Length; i += 2)
-			Build.Set(target, (string)pairs[i], pairs[i + 1]);
-		return target;
-	}
 }

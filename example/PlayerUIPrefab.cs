@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using static Build;
 
 /// <summary>
 /// The player's UI canvas inside the "Player" prefab: HUD, quick bar, action buttons, the panels
@@ -237,11 +238,6 @@ public static class PlayerUIPrefab
 			"deathInfoText2", di[1], "deathInfoText3", di[2], "deathBtnText1", db[0], "deathBtnText2", db[1], "deathBtnText3", db[2],
 			"bannedMsgText", banned, "buyResourcesText", buyText);
 		return canvas;
-	}
-
-	static T Set<T>(T target, params object[] pairs)
-	{
-		return PlayerPrefab.Set(target, pairs);
 	}
 
 	static Transform Node(string name, Transform parent)

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static Build;
 
 /// <summary>
 /// The scenes "login", "lobby" and "game" as the editor would save them: objects, components, their
@@ -24,12 +25,6 @@ public static class Scenes
 		SceneManager.AddScene("login", Login);
 		SceneManager.AddScene("lobby", Lobby);
 		SceneManager.AddScene("game", Game);
-	}
-
-	static void Set(object target, params object[] pairs)
-	{
-		for (int i = 0; i < pairs.Length; i += 2)
-			Build.Set(target, (string)pairs[i], pairs[i + 1]);
 	}
 
 	static GameObject Panel(string name, Transform parent, bool on = true)

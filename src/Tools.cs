@@ -17,7 +17,7 @@ public class Tools : MonoBehaviour
 		Collider hit = Cast();
 		if (hit != null && hit.tag == "Palm")
 		{
-			Growing palm = InParents<Growing>(hit.transform);
+			Growing palm = hit.GetComponentInParent<Growing>();
 			if (palm != null)
 				palm.TreeHp -= damage;
 		}
@@ -31,7 +31,7 @@ public class Tools : MonoBehaviour
 		Collider hit = Cast();
 		if (hit != null)
 		{
-			SharkController shark = InParents<SharkController>(hit.transform);
+			SharkController shark = hit.GetComponentInParent<SharkController>();
 			if (shark != null)
 				shark.SharkHealth -= damage;
 		}
@@ -43,20 +43,6 @@ public class Tools : MonoBehaviour
 		Ray ray = new Ray(playerCamera.transform.position, playerCamera.transform.forward);
 		if (Physics.Raycast(ray, out hit, hitDistance, hitMask))
 			return hit.collider;
-		return null;
-	}
-
-	/// <summary>
-	/// The first T on the hit object or one of its parents.
-	/// </summary>
-	private T InParents<T>(Transform t) where T : Component
-	{
-		for (; t != null; t = t.parent)
-		{
-			T found = t.GetComponent<T>();
-			if (found != null)
-				return found;
-		}
 		return null;
 	}
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using TouchControls;
@@ -29,6 +31,7 @@ public abstract class Harness : IDisposable
 		Engine.Reset();
 		PhotonNetwork.ResetService();
 		FakeStore.Paying = false;
+		Application.platform = RuntimePlatform.Android;
 		MessageArray.message.Clear();
 		SharkController.isAttack = SharkController.isAttackPlayer = SharkController.canAttack = false;
 		Float.autoHook = false;
@@ -38,11 +41,34 @@ public abstract class Harness : IDisposable
 		Commands.Quitting = false;
 		UnityEngine.Random.InitState(14);
 		Scenes.Register();
-		foreach (FieldInfo f in typeof(CharacterProperties).GetFields())
-			if (f.FieldType == typeof(bool))
-				f.SetValue(PlayerPrefab.Properties, false);
+		AsSaved(PlayerPrefab.Properties);
+		Catalog.Items.ForEach(AsSaved);
 		SceneManager.LoadScene("login");
 		Engine.Frame();
+	}
+
+	static readonly Dictionary<object, object[]> saved = new Dictionary<object, object[]>();
+
+	/// <summary>Puts an asset back as it was built: the program's next start loads it anew.</summary>
+	static void AsSaved(object asset)
+	{
+		FieldInfo[] fields = asset.GetType().GetFields();
+		if (!saved.TryGetValue(asset, out object[] values))
+			saved[asset] = fields.Select(f => f.GetValue(asset)).ToArray();
+		else
+			for (int i = 0; i < fields.Length; i++)
+				fields[i].SetValue(asset, values[i]);
+	}
+
+	/// <summary>What the program prints while the action runs.</summary>
+	protected static string Printed(Action action)
+	{
+		TextWriter was = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try { action(); }
+		finally { Console.SetOut(was); }
+		return output.ToString();
 	}
 
 	public void Dispose()

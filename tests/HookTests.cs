@@ -94,7 +94,7 @@ public class HookTests : Harness
 		bodies[0].velocity = bodies[1].velocity = Vector3.zero;
 		Engine.Frame();
 		Assert.True(bodies[0].velocity.y > 0.1f);
-		Assert.InRange(bodies[1].velocity.y - bodies[0].velocity.y, -0.01f, 0.01f);
+		Assert.Equal(bodies[0].velocity.y, bodies[1].velocity.y, 4);
 		Engine.Advance(3);
 		Assert.True(bodies[0].position.y > -2);
 	}

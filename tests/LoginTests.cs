@@ -9,17 +9,6 @@ public class LoginTests : Harness
 	static string Text(string path) => Get<Text>(path).text;
 	static string Field(string path) => Get<InputField>(path).text;
 
-	/// <summary>Runs the lines and returns what the program printed meanwhile.</summary>
-	static string Printed(params string[] lines)
-	{
-		TextWriter was = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try { Run(lines); }
-		finally { Console.SetOut(was); }
-		return output.ToString();
-	}
-
 	[Fact]
 	public void RegisterStoresTheAccountAndReturnsToTheLoginForm()
 	{
@@ -117,7 +106,7 @@ public class LoginTests : Harness
 	[Fact]
 	public void CommunityAndInstagramOpenTheirAddresses()
 	{
-		Assert.Contains("OpenURL: https://www.facebook.com/groups/example-community/", Printed("click Community"));
-		Assert.Contains("OpenURL: instagram://user?username=example_gamestudio", Printed("click Instagram"));
+		Assert.Contains("OpenURL: https://www.facebook.com/groups/example-community/", Printed(() => Run("click Community")));
+		Assert.Contains("OpenURL: instagram://user?username=example_gamestudio", Printed(() => Run("click Instagram")));
 	}
 }

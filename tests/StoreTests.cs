@@ -10,24 +10,9 @@ public class StoreTests : Harness
 	public void RestorePurchasesRunsOnlyOnIOS()
 	{
 		Run("click GooglePlay");
-		TextWriter was = Console.Out;
-		RuntimePlatform platform = Application.platform;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try
-		{
-			Application.platform = RuntimePlatform.Android;
-			Run("click Restore");
-			Assert.Contains("RestorePurchases FAIL. Not supported on this platform. Current = Android", output.ToString());
-			Application.platform = RuntimePlatform.IPhonePlayer;
-			Run("click Restore");
-		}
-		finally
-		{
-			Console.SetOut(was);
-			Application.platform = platform;
-		}
-		Assert.Contains("RestorePurchases continuing: True", output.ToString());
+		Assert.Contains("RestorePurchases FAIL. Not supported on this platform. Current = Android", Printed(() => Run("click Restore")));
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		Assert.Contains("RestorePurchases continuing: True", Printed(() => Run("click Restore")));
 	}
 
 	/// <summary>No screen of the game offers it: the test makes the call a store button would.</summary>

@@ -60,7 +60,7 @@ public class SyncTests : Harness
 				}
 			}
 		}
-		Type[] all = typeof(Hook).Assembly.GetTypes().Where(t => typeof(IPunObservable).IsAssignableFrom(t)).ToArray();
+		Type[] all = typeof(Hook).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(IPunObservable).IsAssignableFrom(t)).ToArray();
 		Assert.Equal(all.OrderBy(t => t.Name), done.OrderBy(t => t.Name));
 	}
 }

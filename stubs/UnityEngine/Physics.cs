@@ -41,6 +41,8 @@ namespace UnityEngine
 			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
 			{
 				if (rb.isKinematic) continue;
+				rb.velocity += rb.pushed;
+				rb.pushed = Vector3.zero;
 				if (rb.useGravity) rb.velocity += gravity * step;
 				Vector3 move = rb.velocity * step;
 				if (move.y < 0) move.y = Landing(rb, move.y);
@@ -122,7 +124,7 @@ namespace UnityEngine
 		}
 	}
 
-	// Forces change the velocity at once (Force and Acceleration over one fixed step); no rotation is simulated.
+	// Forces change the velocity at the next fixed step (Force and Acceleration over one step); no rotation is simulated.
 	public class Rigidbody : Component
 	{
 		public float mass = 1;
@@ -130,6 +132,7 @@ namespace UnityEngine
 		public bool useGravity = true;
 		public Vector3 velocity;
 		public Vector3 centerOfMass;
+		[System.NonSerialized] internal Vector3 pushed;
 
 		public Vector3 position { get => transform.position; set => transform.position = value; }
 		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
@@ -141,7 +144,7 @@ namespace UnityEngine
 			if (isKinematic) return;
 			if (mode == ForceMode.Force || mode == ForceMode.Impulse) force /= mass;
 			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) force *= Time.fixedDeltaTime;
-			velocity += force;
+			pushed += force;
 		}
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
