@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -71,14 +70,14 @@ public static class Commands
 				return "action " + a;
 			case "trigger":
 			case "untrigger":
-				Send(Find(a), cmd == "trigger" ? "OnTriggerEnter" : "OnTriggerExit", Find(b).GetComponent<Collider>());
+				Find(a).SendMessage(cmd == "trigger" ? "OnTriggerEnter" : "OnTriggerExit", Find(b).GetComponent<Collider>());
 				return cmd + " " + a + " by " + b;
 			case "collide":
 			case "uncollide":
-				Send(Find(a), cmd == "collide" ? "OnCollisionEnter" : "OnCollisionExit", new Collision(Find(b).GetComponent<Collider>()));
+				Find(a).SendMessage(cmd == "collide" ? "OnCollisionEnter" : "OnCollisionExit", new Collision(Find(b).GetComponent<Collider>()));
 				return cmd + " " + a + " with " + b;
 			case "event":
-				Send(Find(a), b, null);
+				Find(a).SendMessage(b);
 				return "event " + b + " on " + a;
 			case "room+":
 				PhotonNetwork.AddRemoteRoom(a, new ExitGames.Client.Photon.Hashtable { { "name", a }, { "map", "remote-" + a } });
@@ -250,24 +249,6 @@ public static class Commands
 		Call<IDropHandler>(target, h => h.OnDrop(data));
 		Call<IEndDragHandler>(go, h => h.OnEndDrag(data));
 		return "dragged " + go.name + " to " + target.name;
-	}
-
-	/// <summary>Calls a message method (private ones too) on every script of the object, as SendMessage does.</summary>
-	static void Send(GameObject go, string method, object arg)
-	{
-		int n = 0;
-		foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>())
-			for (Type t = m.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-			{
-				MethodInfo mi = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (mi == null)
-					continue;
-				mi.Invoke(m, mi.GetParameters().Length == 0 ? null : new[] { arg });
-				n++;
-				break;
-			}
-		if (n == 0)
-			throw new MissingMethodException(go.name + " has no " + method);
 	}
 
 	static void Show(Transform t, int depth, StringBuilder sb)

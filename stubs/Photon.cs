@@ -45,7 +45,7 @@ public interface IPunObservable
 
 public struct PhotonMessageInfo { }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All, MasterClient, AllBuffered }
 
 public class PhotonStream
 {
@@ -131,10 +131,10 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	// Runs here for the targets that include the local client; the other clients are not in this process.
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
-		if (target == PhotonTargets.Others || target == PhotonTargets.OthersBuffered || target == PhotonTargets.MasterClient && !PhotonNetwork.isMasterClient)
+		if (target == PhotonTargets.MasterClient && !PhotonNetwork.isMasterClient)
 			return;
 		foreach (UnityEngine.MonoBehaviour b in GetComponents<UnityEngine.MonoBehaviour>())
-			PhotonNetwork.Call(b, methodName, true, parameters);
+			PhotonNetwork.Call(b, methodName, parameters);
 	}
 }
 
@@ -153,8 +153,6 @@ public static class PhotonNetwork
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
 		connected = true;
-		Send("OnConnectedToMaster");
-		Send("OnJoinedLobby");
 		return true;
 	}
 
@@ -166,7 +164,7 @@ public static class PhotonNetwork
 			roomName = Guid.NewGuid().ToString();
 		if (rooms.ContainsKey(roomName))
 		{
-			Send("OnPhotonCreateRoomFailed", (object)new object[] { (short)32766, "A game with the specified id already exist." });
+			Send("OnPhotonCreateRoomFailed", new object[] { (short)32766, "A game with the specified id already exist." });
 			return true;
 		}
 		rooms[roomName] = room = new Room(roomName, roomOptions == null ? null : roomOptions.CustomRoomProperties, player);
@@ -181,7 +179,7 @@ public static class PhotonNetwork
 		Room r;
 		if (!rooms.TryGetValue(roomName ?? "", out r))
 		{
-			Send("OnPhotonJoinRoomFailed", (object)new object[] { (short)32758, "Game does not exist" });
+			Send("OnPhotonJoinRoomFailed", new object[] { (short)32758, "Game does not exist" });
 			return true;
 		}
 		r.Add(player);
@@ -246,7 +244,6 @@ public static class PhotonNetwork
 	{
 		PhotonPlayer p = new PhotonPlayer { NickName = nickName };
 		room.Add(p);
-		Send("OnPhotonPlayerConnected", p);
 		return p;
 	}
 
@@ -276,26 +273,25 @@ public static class PhotonNetwork
 			r.master = r.players[0];
 		if (r != room)
 			return;
-		Send("OnPhotonPlayerDisconnected", p);
 		if (switched)
 			Send("OnMasterClientSwitched", r.master);
 	}
 
-	// Like Unity's SendMessage: to every live behaviour with a method of that name, private too;
-	// a method without parameters is called without the arguments.
-	private static void Send(string methodName, params object[] args)
+	// Like Unity's SendMessage: to every live behaviour with a method of that name, private too.
+	private static void Send(string methodName, object arg = null)
 	{
 		foreach (UnityEngine.MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>())
 			if (b != null)
-				Call(b, methodName, false, args);
+				Engine.Call(b, methodName, arg);
 	}
 
-	internal static void Call(UnityEngine.MonoBehaviour b, string methodName, bool rpc, object[] args)
+	// A [PunRPC] method with the RPC's arguments; one without parameters is called without them.
+	internal static void Call(UnityEngine.MonoBehaviour b, string methodName, object[] args)
 	{
 		foreach (MethodInfo m in b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 		{
 			int n = m.GetParameters().Length;
-			if (m.Name != methodName || n != 0 && n != args.Length || rpc && !m.IsDefined(typeof(PunRPC), true))
+			if (m.Name != methodName || n != 0 && n != args.Length || !m.IsDefined(typeof(PunRPC), true))
 				continue;
 			IEnumerator routine = m.Invoke(b, n == 0 ? null : args) as IEnumerator;
 			if (routine != null)

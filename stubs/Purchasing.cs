@@ -16,7 +16,7 @@ namespace UnityEngine.Purchasing
 	public enum ProductType { Consumable, NonConsumable }
 	public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 	public enum PurchaseProcessingResult { Complete }
-	public enum InitializationFailureReason { PurchasingUnavailable }
+	public enum InitializationFailureReason { }
 
 	public class StandardPurchasingModule
 	{

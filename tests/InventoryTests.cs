@@ -44,7 +44,7 @@ public class InventoryTests : Saved
 	public void BagIsSavedPerUserAndLoadedOnTheNextSession()
 	{
 		StartGame();
-		Run("wait 1", "trigger Player Barrel", "click InventoryButton", "drag Slot1/Item Slot9");
+		Run("wait 1", "trigger Player Barrel", "wait 10", "click InventoryButton", "drag Slot1/Item Slot9");
 		int wood = Bag.GetItemCount("Wood");
 		Run("quit");
 		Restart();
@@ -52,6 +52,7 @@ public class InventoryTests : Saved
 		Create();
 		Assert.Equal(wood, In("Slot9").ItemCount);
 		Assert.Equal("Hook1", In("Slot0").ItemName);
+		Assert.Equal(0.95f, Stats.Thirst, 3);
 		Run("quit");
 		Restart();
 		Register("Other", "other@example.com");

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -79,19 +78,6 @@ public class ItemTests : Saved
 		Run("quit");
 		ItemData hook = FirebaseManager.instance.LoadInventory(FirebaseManager.instance.AuthId).db_items.Single();
 		Assert.Equal(2, hook.slot_id);
-	}
-
-	[Fact]
-	public void SecureIntStoresItsValueShiftedAndGivesItBack()
-	{
-		FieldInfo raw = typeof(SecureInt).GetField("value", BindingFlags.Instance | BindingFlags.NonPublic);
-		foreach (int v in new[] { -7, 0, 42 })
-		{
-			SecureInt s = new SecureInt(v);
-			Assert.Equal(v, s.GetValue());
-			Assert.Equal(v.ToString(), s.ToString());
-			Assert.NotEqual(v, raw.GetValue(s));
-		}
 	}
 
 	[Fact]

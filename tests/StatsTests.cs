@@ -59,23 +59,4 @@ public class StatsTests : Saved
 		Assert.Equal(1, Bag.GetItemCount("Hook1"));
 		Assert.True(Find("ButtonPanel").activeSelf);
 	}
-
-	[Fact]
-	public void InventoryAndStatsAreSavedPerUserAndLoadedAfterARestart()
-	{
-		StartGame();
-		Run("wait 1", "trigger Player Barrel", "wait 10", "quit");
-		Restart();
-		Register("Bosun", "bosun@example.com");
-		LogIn("bosun@example.com");
-		Create();
-		Assert.Equal(0, Bag.GetItemCount("Wood"));
-		Assert.Equal(1, Stats.Thirst);
-		Run("quit");
-		Restart();
-		LogIn();
-		Create();
-		Assert.Equal(2, Bag.GetItemCount("Wood"));
-		Assert.Equal(0.95f, Stats.Thirst, 3);
-	}
 }

@@ -4,7 +4,7 @@ using Xunit;
 public class VisualTests : Saved
 {
 	[Fact]
-	public void UnderwaterFogSwitchesAtTheSurfaceTheRaftIsCombinedAndTheEquipmentCameraShows()
+	public void UnderwaterFogSwitchesAtTheSurfaceNameTagsFaceTheCameraTheRaftIsCombinedAndTheEquipmentCameraShows()
 	{
 		Play(new InventoryData { positionY = -3 }, Part("Floor", 0, 2), Part("Wall", -6, 0));
 		Camera cam = Get<Camera>("Camera");
@@ -16,6 +16,11 @@ public class VisualTests : Saved
 		Assert.Equal(300, RenderSettings.fogEndDistance);
 		Assert.Equal(-1, cam.cullingMask);
 		Assert.Equal(CameraClearFlags.Skybox, cam.clearFlags);
+
+		// Another player's name tag (PlayerSetup leaves NickToFace on for remote copies) turns to the camera.
+		Get<NickToFace>("Nickname").enabled = true;
+		Run("pad 1", "wait 0.5");
+		Assert.True(cam.transform.forward == Find("Nickname").transform.forward);
 
 		Assert.Equal("Parts", Find("Wall").transform.parent.name);
 		Assert.False(Find("Parts").activeSelf);

@@ -57,7 +57,6 @@ namespace UnityEngine
 		}
 
 		public static void Quit() { foreach (MonoBehaviour b in behaviours.ToArray()) if (b.on) Call(b, "OnApplicationQuit"); }
-		public static void Pause(bool paused) { foreach (MonoBehaviour b in behaviours.ToArray()) if (b.on) Call(b, "OnApplicationPause", paused); }
 
 		public static void Reset()
 		{

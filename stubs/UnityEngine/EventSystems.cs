@@ -37,7 +37,7 @@ namespace UnityEngine.EventSystems
 		public GameObject pointerDrag;
 	}
 
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+	public enum EventTriggerType { PointerClick }
 
 	public class EventTrigger : MonoBehaviour, IPointerClickHandler
 	{

@@ -62,7 +62,6 @@ namespace UnityEngine.Events
 		[NonSerialized] private List<UnityAction> calls = new List<UnityAction>();
 		List<UnityAction> Calls => calls ??= new List<UnityAction>();
 		public void AddListener(UnityAction call) => Calls.Add(call);
-		public void RemoveListener(UnityAction call) => Calls.Remove(call);
 		public void RemoveAllListeners() => Calls.Clear();
 		public void Invoke()
 		{
@@ -77,8 +76,6 @@ namespace UnityEngine.Events
 		[NonSerialized] private List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		List<UnityAction<T0>> Calls => calls ??= new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => Calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => Calls.Remove(call);
-		public void RemoveAllListeners() => Calls.Clear();
 		public void Invoke(T0 arg0)
 		{
 			InvokePersistent(arg0);

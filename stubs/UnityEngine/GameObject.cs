@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> comps = new List<Component>();
@@ -82,16 +80,16 @@ namespace UnityEngine
 			}
 		}
 
-		// Every method of that name (private too) on the object's scripts, disabled ones included, as Unity does.
-		public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
-		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		// Every method of that name (private too) on the object's scripts, disabled ones included, as Unity does;
+		// no receiver is an error.
+		public void SendMessage(string method, object value = null)
 		{
 			bool got = false;
 			if (activeInHierarchy)
 				foreach (MonoBehaviour b in comps.OfType<MonoBehaviour>().ToArray())
 					got |= Engine.Call(b, method, value);
-			if (!got && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + method + " has no receiver!");
+			if (!got)
+				throw new MissingMethodException(name + " has no " + method);
 		}
 	}
 }

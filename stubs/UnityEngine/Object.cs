@@ -33,7 +33,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, false, default, default);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false, default, default);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, null, true, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Instantiate(original, parent, true, position, rotation);
 
 		// A GameObject (or a Component's GameObject) with its whole hierarchy, as Unity clones it.
 		static T Instantiate<T>(T original, Transform parent, bool place, Vector3 pos, Quaternion rot) where T : Object

@@ -4,7 +4,7 @@
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Impulse = 1 }
 
 	public struct RaycastHit
 	{
@@ -107,24 +107,22 @@ namespace UnityEngine
 		protected override Bounds LocalBounds => new Bounds(center, size);
 	}
 
-	// Its shape is the bounds of its mesh: the one set, else the MeshFilter's (as Unity assigns it).
+	// Its shape is the bounds of its MeshFilter's mesh.
 	public class MeshCollider : Collider
 	{
 		public bool convex;
-		public Mesh sharedMesh;
 
 		protected override Bounds LocalBounds
 		{
 			get
 			{
-				Mesh m = sharedMesh;
-				if (m == null && GetComponent<MeshFilter>() != null) m = GetComponent<MeshFilter>().sharedMesh;
+				Mesh m = GetComponent<MeshFilter>() == null ? null : GetComponent<MeshFilter>().sharedMesh;
 				return m == null ? new Bounds() : m.bounds;
 			}
 		}
 	}
 
-	// Forces change the velocity at the next fixed step (Force and Acceleration over one step); no rotation is simulated.
+	// Forces change the velocity at the next fixed step (Force over one step); no rotation is simulated.
 	public class Rigidbody : Component
 	{
 		public float mass = 1;
@@ -142,8 +140,8 @@ namespace UnityEngine
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
 			if (isKinematic) return;
-			if (mode == ForceMode.Force || mode == ForceMode.Impulse) force /= mass;
-			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) force *= Time.fixedDeltaTime;
+			force /= mass;
+			if (mode == ForceMode.Force) force *= Time.fixedDeltaTime;
 			pushed += force;
 		}
 

@@ -39,7 +39,6 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
-		public string name;
 		public float speed = 1;
 	}
 
@@ -49,7 +48,7 @@ namespace UnityEngine
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		string playing;
 
-		public AnimationState this[string name] => states.TryGetValue(name, out AnimationState s) ? s : states[name] = new AnimationState { name = name };
+		public AnimationState this[string name] => states.TryGetValue(name, out AnimationState s) ? s : states[name] = new AnimationState();
 
 		public bool Play(string animation)
 		{
@@ -60,24 +59,14 @@ namespace UnityEngine
 		public bool IsPlaying(string name) => enabled && playing == name;
 	}
 
-	public class AudioClip : Object
-	{
-		public float length;
-	}
+	public class AudioClip : Object { }
 
-	// A one-shot counts as playing for its clip's length of game time.
 	public class AudioSource : Behaviour
 	{
-		float until = float.NegativeInfinity;
-		public bool isPlaying => enabled && Time.time < until;
-
-		public void PlayOneShot(AudioClip clip)
-		{
-			if (enabled && gameObject.activeInHierarchy) until = Math.Max(until, Time.time + clip.length);
-		}
+		public void PlayOneShot(AudioClip clip) { }
 	}
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
 	public class Camera : Behaviour
 	{
@@ -131,9 +120,7 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		[SerializeField] private Vector3[] positions = new Vector3[2];
-		public void SetPosition(int index, Vector3 position) => positions[index] = position;
-		public Vector3 GetPosition(int index) => positions[index];
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
 	public class MeshFilter : Component

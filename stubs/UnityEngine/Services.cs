@@ -13,7 +13,6 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		static RuntimePlatform? plat;
 		public static string persistentDataPath
 		{
 			get
@@ -24,13 +23,9 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static RuntimePlatform platform
-		{
-			get => plat ?? (Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_PLATFORM"), out RuntimePlatform r) ? r : RuntimePlatform.Android);
-			set => plat = value;
-		}
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-		public static string bundleIdentifier { get; set; } = "com.example.game";
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+		public static SystemLanguage systemLanguage { get; } = SystemLanguage.English;
+		public static string bundleIdentifier { get; } = "com.example.game";
 		public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
 	}
 
@@ -78,16 +73,15 @@ namespace UnityEngine
 		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-		// A registered asset of that type, else a TextAsset from Resources/<path>.json or .txt beside the program.
+		// A registered asset of that type, else a TextAsset from Resources/<path>.json beside the program.
 		public static Object Load(string path, Type type)
 		{
 			if (assets.TryGetValue(path, out Object o) && type.IsInstanceOfType(o)) return o;
 			if (type.IsAssignableFrom(typeof(TextAsset)))
-				foreach (string ext in new[] { ".json", ".txt" })
-				{
-					string f = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
-					if (File.Exists(f)) return new TextAsset(File.ReadAllText(f)) { name = Path.GetFileName(path) };
-				}
+			{
+				string f = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+				if (File.Exists(f)) return new TextAsset(File.ReadAllText(f)) { name = Path.GetFileName(path) };
+			}
 			return null;
 		}
 	}
@@ -101,8 +95,7 @@ namespace UnityEngine
 	public static class JsonUtility
 	{
 		internal static readonly JsonSerializerOptions Fields = new JsonSerializerOptions { IncludeFields = true };
-		static readonly JsonSerializerOptions Pretty = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
-		public static string ToJson(object obj, bool prettyPrint = false) => JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? Pretty : Fields);
+		public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), Fields);
 		public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, Fields);
 	}
 }

@@ -53,17 +53,7 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable
 	{
-		[Serializable]
-		public class ToggleEvent : UnityEvent<bool> { }
-
-		public ToggleEvent onValueChanged = new ToggleEvent();
-		[SerializeField] private bool on;
-
-		public bool isOn
-		{
-			get => on;
-			set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
-		}
+		public bool isOn;
 	}
 
 	public class ScrollRect : MonoBehaviour
