@@ -250,30 +250,8 @@ public static class PlayerUIPrefab
 		return Build.Node(name, parent, typeof(Image)).GetComponent<Image>();
 	}
 
-	static Text Txt(string name, Transform parent)
-	{
-		return Build.Node(name, parent, typeof(Text)).GetComponent<Text>();
-	}
-
 	static Slot Slot(string name, Transform parent, SlotType type)
 	{
 		return Set(Build.Node(name, parent, typeof(Slot)).GetComponent<Slot>(), "type", type);
-	}
-
-	/// <summary>A button (with its Image), its click bound to target.method with an optional constant argument.</summary>
-	static Button Btn(string name, Transform parent, Object target = null, string method = null, params object[] arg)
-	{
-		Button b = Build.Node(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
-		if (target != null)
-			On(b, target, method, arg);
-		return b;
-	}
-
-	static void On(Button b, Object target, string method, params object[] arg)
-	{
-		if (arg.Length == 0)
-			b.onClick.AddPersistentListener(target, method);
-		else
-			b.onClick.AddPersistentListener(target, method, arg[0]);
 	}
 }

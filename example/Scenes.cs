@@ -34,22 +34,11 @@ public static class Scenes
 		return go;
 	}
 
-	static Text Label(string name, Transform parent, string text = "")
-	{
-		Text t = Build.Node(name, parent, typeof(Text)).GetComponent<Text>();
-		t.text = text;
-		return t;
-	}
-
 	/// <summary>A button whose onClick calls target.method (with a constant argument if given); its caption is child 0.</summary>
 	static Text Btn(string name, Transform parent, Object target, string method, object arg = null, string caption = "")
 	{
-		Button b = Build.Node(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
-		if (arg == null)
-			b.onClick.AddPersistentListener(target, method);
-		else
-			b.onClick.AddPersistentListener(target, method, arg);
-		return Label("Text", b.transform, caption);
+		Button b = arg == null ? Build.Btn(name, parent, target, method) : Build.Btn(name, parent, target, method, arg);
+		return Txt("Text", b.transform, caption);
 	}
 
 	/// <summary>An input field whose onEndEdit passes the text to target.method; returns its placeholder.</summary>
@@ -57,7 +46,7 @@ public static class Scenes
 	{
 		InputField f = Build.Node(name, parent, typeof(Image), typeof(InputField)).GetComponent<InputField>();
 		f.onEndEdit.AddPersistentListener(target, method);
-		return Label("Placeholder", f.transform);
+		return Txt("Placeholder", f.transform);
 	}
 
 	static GameObject Owner(Text t)
@@ -86,11 +75,11 @@ public static class Scenes
 		Image flag = Owner(Btn("Flag", c, lang, "ChangeLanguage")).GetComponent<Image>();
 		Transform view = Panel("ViewPanel", c).transform;
 		Animator viewAnimator = view.gameObject.AddComponent<Animator>();
-		Text label = Label("Label", view);
-		Text mailLabel = Label("MailLabel", view);
+		Text label = Txt("Label", view);
+		Text mailLabel = Txt("MailLabel", view);
 		Text email = Field("Email", view, fa, "Email"), password = Field("Password", view, fa, "Password"), nick = Field("Nickname", view, fa, "NickName");
 		GameObject remember = Build.Node("Remember", view, typeof(Image), typeof(Toggle));
-		Text rememberText = Label("Label", remember.transform);
+		Text rememberText = Txt("Label", remember.transform);
 		GameObject reset = Owner(Btn("Reset", view, fa, "ResetButtonPressed", true, "?"));
 		Transform over = Panel("OverPanels", c).transform;
 		Text login = Btn("Login", over, fa, "LoginButtonPressed"), register = Btn("Register", over, fa, "RegisterButtonPressed");
@@ -98,15 +87,15 @@ public static class Scenes
 		Text gps = Btn("GooglePlay", buttons, fa, "LoginGPS"), fb = Btn("Facebook", buttons, fa, "FBLogin");
 		Btn("Community", buttons, fa, "GoCommunity", null, "COMMUNITY");
 		Btn("Instagram", buttons, fa, "GoInstagramm", null, "INSTAGRAM");
-		Text informer = Label("Informer", c);
+		Text informer = Txt("Informer", c);
 		Transform gdpr = Panel("Gdpr", c, false).transform;
-		Text license = Label("License", gdpr), apply = Btn("Apply", gdpr, fa, "RegisterButtonPressed");
+		Text license = Txt("License", gdpr), apply = Btn("Apply", gdpr, fa, "RegisterButtonPressed");
 		Transform resetPanel = Panel("ResetPanel", c).transform;
 		Animator resetAnimator = resetPanel.gameObject.AddComponent<Animator>();
 		Text resetMail = Field("ResetEmail", resetPanel, fa, "Email");
 		Text send = Btn("Send", resetPanel, fa, "SentButtonPressed"), back = Btn("Back", resetPanel, fa, "ResetButtonPressed", false);
 		GameObject loading = Panel("Loading", c, false);
-		Label("Text", loading.transform, "LOADING...");
+		Txt("Text", loading.transform, "LOADING...");
 
 		Set(fa, "animatorView", viewAnimator, "animatorReset", resetAnimator, "informer", informer, "panelLabel", label,
 			"resetEmailField", Owner(resetMail).GetComponent<InputField>(), "emailObject", Owner(email),
@@ -134,7 +123,7 @@ public static class Scenes
 		Field("RoomName", c, pm, "SetRoomName").text = "ROOM NAME";
 		Btn("Create", c, pm, "CreateRoom", null, "CREATE");
 		Btn("Join", c, pm, "JoinRoom", null, "JOIN");
-		Set(pm, "message", Label("Message", c));
+		Set(pm, "message", Txt("Message", c));
 		Btn("Restore", c, iap, "RestorePurchases", null, "RESTORE PURCHASES");
 	}
 
