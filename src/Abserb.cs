@@ -14,7 +14,7 @@ public class Abserb : Photon.PunBehaviour {
 
 	void OnTriggerEnter(Collider other) {
 		// Get object on the item
-		if(photonView == null || !photonView.isMine || other.tag.Contains("Hook")) return;
+		if(photonView == null || !photonView.isMine || other.tag == "Hook") return;
 		if(other.gameObject.layer == 10 && !collideGO.Contains(other.gameObject)) {
 			collideGO.Add(other.gameObject);
 			PickupItem(other.gameObject);

@@ -139,7 +139,6 @@ public class FirebaseAuthorization : MonoBehaviour
             Task task = FirebaseManager.instance.RegistrationFirebase(userEmail, userPassword, userNickname);
             if (task.IsCanceled || task.IsFaulted)
             {
-                isRegistration = !isRegistration;
                 if (task.Exception.InnerExceptions.Count > 0)
                 {
                     informer.text = task.Exception.InnerExceptions[0].Message;
@@ -176,7 +175,6 @@ public class FirebaseAuthorization : MonoBehaviour
             loadingPanel.SetActive(true);
             if (task.IsCanceled || task.IsFaulted)
             {
-                isRegistration = !isRegistration;
                 if (task.Exception.InnerExceptions.Count > 0)
                 {
                     informer.text = task.Exception.InnerExceptions[0].Message;

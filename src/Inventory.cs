@@ -932,7 +932,7 @@ public class Inventory : MonoBehaviour
     {
         if(items.Count > 0)
         {
-            for (int i = 0; i < items.Count; i++)
+            for (int i = items.Count - 1; i >= 0; i--)
             {
                 if (!items[i].IsDeterioration)
                     items[i].ItemCount = Mathf.RoundToInt(items[i].ItemCount * mult);
@@ -957,13 +957,14 @@ public class Inventory : MonoBehaviour
         items[i].OnUpdateEvent -= UpdateData;
         items[i].OnDestroyEvent -= RemoveItem;
         items.Remove(items[i]);
+        for (; i < items.Count; i++) items[i].ItemDB = i;
         Destroy(item.gameObject);
     }
 
     /// <summary>
     /// Gives _count of the named item. An existing item with that name of any kind gets _count
-    /// added. Otherwise the template's itemCount is overwritten with _count, so AddItem creates the
-    /// stack with that size. An unknown name does nothing.
+    /// added. Otherwise the template's itemCount is set to _count while AddItem creates the stack
+    /// with that size, then put back. An unknown name does nothing.
     /// </summary>
     public void TakeItem(string _tag, int _count)
     {
@@ -979,8 +980,10 @@ public class Inventory : MonoBehaviour
         {
             if (itemsObject[i].itemName == _tag)
             {
+                int templateCount = itemsObject[i].itemCount;
                 itemsObject[i].itemCount = _count;
                 AddItem(itemsObject[i],0f);
+                itemsObject[i].itemCount = templateCount;
                 return;
             }
         }
@@ -1392,6 +1395,7 @@ public class Inventory : MonoBehaviour
     {
         if (item.IsBuildiable)
         {
+            ActivateButton("Build", hammerBtn, true, item);
             // Hammer tier by level: 1 to 3 gives Hammer1, 4 to 9 gives Hammer2, and 10 or above
             // gives Hammer3.
             if (level <= 3)
@@ -1409,7 +1413,6 @@ public class Inventory : MonoBehaviour
                 buildBtn.image.sprite = hammer3;
                 playerController.ChangeTool("Hammer3", true);
             }
-            ActivateButton("Build", hammerBtn, true, item);
             building.SelectBuild(item.ItemName);
         }
         else if (building.IsBuilding) ActivateButton("Build", hammerBtn, false, item);

@@ -114,7 +114,8 @@ public class PlayerUI : MonoBehaviour
 		// Without a saved value the mode stays 0, so the first switch moves to mode 1.
 		if (PlayerPrefs.HasKey("Camera"))
 		{
-			cameraState = PlayerPrefs.GetInt("Camera");
+			cameraState = PlayerPrefs.GetInt("Camera") - 1;
+			CameraSwitch();
 		}
 
 		componentsText.text = Localization.GetText("COMPONENTS");

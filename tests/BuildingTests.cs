@@ -22,6 +22,7 @@ public class BuildingTests : Harness
 		Select("Floor", 1);
 		Bag.TakeItem("Crowbar", 1);
 		Assert.Equal("hammer1", Get<Image>("BuildButton").sprite.name);
+		Assert.True(Find("Hammer1_M").activeSelf);
 		Transform preview = Find("Raft/Floor#3").transform;
 		Assert.Equal(new Vector3(0, 0, 4), preview.localPosition);
 		Assert.Equal("PreviewRed", Colour("Raft/Floor#3"));

@@ -61,6 +61,16 @@ public class CraftingTests : Saved
 	}
 
 	[Fact]
+	public void ARewardedStackLeavesTheCraftedCountAsItWas()
+	{
+		Play(new InventoryData { db_items = { It("Leaves", 1, 3) } });
+		Run("click RewardButton", "click RewardRopeButton", "click RewardCloseButton", "click InventoryButton", "drag Slot0/Item Slot5", "click Slot5/Item", "click DropButton 5");
+		Assert.Equal(0, Bag.Ropes);
+		Run("click InventoryCloseButton", "wait 0.5", "click CraftingButton", "click ComponentsContainer/CraftItem/Icon", "click CraftButton", "wait 2.1");
+		Assert.Equal(1, Bag.Ropes);
+	}
+
+	[Fact]
 	public void RewardedCraftGivesTheItemForAnAdWithoutResources()
 	{
 		StartGame();

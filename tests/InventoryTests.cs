@@ -35,9 +35,10 @@ public class InventoryTests : Saved
 		Run("trigger Player ItemBox", "wait 0.1");
 		Assert.Equal(40, In("Slot2").ItemDeterioration);
 		Assert.Throws<System.ArgumentException>(() => Find("ItemBox"));
-		Run("drag Slot0/Item Sea");
-		Assert.Equal(2, In("Slot0").ItemCount);
-		Assert.Equal("Wood", Find("ItemBox").tag);
+		Run("drag Slot1/Item Sea");
+		Assert.Equal("Hook1", Find("ItemBox").tag);
+		Run("trigger Player ItemBox", "wait 0.1");
+		Assert.Equal("Hook1", In("Slot1").ItemName);
 	}
 
 	[Fact]
@@ -60,6 +61,16 @@ public class InventoryTests : Saved
 		Create();
 		Assert.Equal(0, Bag.GetItemCount("Wood"));
 		Assert.Equal(1, Bag.GetItemCount("Hook1"));
+	}
+
+	[Fact]
+	public void AfterARemovalMovesAndEquipsAreSavedToTheirOwnEntries()
+	{
+		Play(new InventoryData { db_items = { It("Wood", 5), It("Axe1", 6), It("ManShirt", 7) } });
+		Run("click InventoryButton", "click Slot5/Item", "click DropButton", "drag Slot6/Item Slot9", "click Slot7/Item", "click UseButton");
+		RestartAndCreate();
+		Assert.Equal("Axe1", In("Slot9").ItemName);
+		Assert.Equal("ManShirt", In("Body Slot").ItemName);
 	}
 
 	[Fact]

@@ -41,12 +41,12 @@ public class LoginTests : Harness
 		Register();
 		Register("Sailor2");
 		Assert.Equal("The email address is already in use by another account.", Text("Informer"));
-		Restart();
+		Run("type Email sailor2@example.com", "click Register");
+		Assert.False(Find("Nickname").activeSelf);
 		LogIn("sailor@example.com", "wrong12");
 		Assert.Equal("The password is invalid or the user does not have a password.", Text("Informer"));
 		Assert.True(Find("ViewPanel").activeSelf);
 		Assert.Equal("login", Scenes.Current);
-		Restart();
 		Assert.Contains("scene lobby", LogIn());
 		Assert.Equal("Sailor", PhotonNetwork.playerName);
 	}

@@ -122,6 +122,7 @@ public class SessionTests : Saved
 		Run("click DanceButton");
 		Assert.Equal(13, man.GetFloat("work"));
 		RestartAndCreate();
+		Assert.True(PlayerPrefab.Properties.isAiming);
 		Run("click CameraButton", "wait 0.1");
 		Assert.True(PlayerPrefab.Properties.firstPersonView);
 		Assert.Equal(Find("HeadMan").transform.position, Find("Camera").transform.position);

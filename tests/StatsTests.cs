@@ -42,7 +42,7 @@ public class StatsTests : Saved
 	[Fact]
 	public void ResurrectionAfterAnAdHalvesStacksAndTheFreeOneLosesThem()
 	{
-		Play(new InventoryData { thirst = 0, hungry = 0, health = 0.04f, db_items = { It("Hook1", 0), It("Wood", 5, 10) } });
+		Play(new InventoryData { thirst = 0, hungry = 0, health = 0.04f, db_items = { It("Hook1", 0), It("Wood", 5, 10), It("Scrap", 6, 3) } });
 		Run("wait 10");
 		Assert.True(Find("DeathPanel").activeSelf);
 		Run("click AdResurrectButton");
@@ -50,12 +50,14 @@ public class StatsTests : Saved
 		Assert.Equal(0.75f, Stats.Health);
 		Assert.Equal(0.75f, Stats.Thirst);
 		Assert.Equal(5, Bag.GetItemCount("Wood"));
+		Assert.Equal(2, Bag.Scraps);
 		Run("wait 320");
 		Assert.True(Find("DeathPanel").activeSelf);
 		Run("click FreeResurrectButton");
 		Assert.Equal(0.5f, Stats.Health);
 		Assert.Equal(0.5f, Stats.Sleep);
 		Assert.Equal(0, Bag.GetItemCount("Wood"));
+		Assert.Equal(0, Bag.Scraps);
 		Assert.Equal(1, Bag.GetItemCount("Hook1"));
 		Assert.True(Find("ButtonPanel").activeSelf);
 	}
