@@ -52,11 +52,6 @@ public static class Catalog
 		return Convert.ChangeType(v.GetDouble(), t);
 	}
 
-	public static ItemPreview Get(string name)
-	{
-		return Items.FirstOrDefault(i => i.itemName == name);
-	}
-
 	public static IEnumerable<ItemPreview> Buildables
 	{
 		get { return Items.Where(i => i.isBuildiable); }

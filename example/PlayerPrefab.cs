@@ -138,8 +138,8 @@ public static class PlayerPrefab
 			elements.Add(new BuildingObjects
 			{
 				name = p.itemName,
-				prefab = Resources.Load("Prefabs/" + p.itemName) as GameObject ?? Build.Node(p.itemName, null),
-				preview = Resources.Load("Preview/" + p.itemName) as GameObject ?? Build.Node(p.itemName, null),
+				prefab = Resources.Load("Prefabs/" + p.itemName) as GameObject,
+				preview = Resources.Load("Preview/" + p.itemName) as GameObject,
 				sort = Catalog.Sort(p.itemName)
 			});
 		Set(root.GetComponent<Building>(), "characterProperties", Properties, "buildingElements", elements, "inventory", inv,

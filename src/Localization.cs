@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Text.Json;
 using UnityEngine;
 
 /// <summary>
@@ -10,6 +9,20 @@ public static class Localization
 	private static string language = "EN";
 	private static Dictionary<string, Dictionary<string, string>> table;
 
+	/// <summary>Resources/Localization.json: per language its code and its texts as "KEY=text" lines.</summary>
+	[System.Serializable]
+	private class Table
+	{
+		public Language[] languages;
+	}
+
+	[System.Serializable]
+	private class Language
+	{
+		public string code;
+		public string[] texts;
+	}
+
 	public static void SetLanguage(string code)
 	{
 		language = code;
@@ -18,7 +31,15 @@ public static class Localization
 	public static string GetText(string key)
 	{
 		if (table == null)
-			table = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(Resources.Load<TextAsset>("Localization").text);
+		{
+			table = new Dictionary<string, Dictionary<string, string>>();
+			foreach (Language entry in JsonUtility.FromJson<Table>(Resources.Load<TextAsset>("Localization").text).languages)
+			{
+				table[entry.code] = new Dictionary<string, string>();
+				foreach (string line in entry.texts)
+					table[entry.code][line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+			}
+		}
 
 		Dictionary<string, string> texts;
 		string text;

@@ -32,7 +32,7 @@ public class BuildingTests : Harness
 		Run("click BuildButton", "wait 0.5");
 		Assert.Equal(0, Bag.GetItemCount("Floor"));
 		Assert.False(Find("BuildButtons").activeSelf);
-		Assert.Null(Object.FindObjectOfType<PreviewObject>());
+		Assert.Empty(Object.FindObjectsOfType<PreviewObject>());
 		Assert.NotNull(Find("Raft/Floor#3").GetComponent<CraftedItem>());
 		Assert.Contains(Map().builds, i => i.name == "Floor" && i.position[2] == 4 && i.rotation[1] == 90);
 

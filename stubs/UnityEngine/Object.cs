@@ -26,7 +26,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj, float t = 0f) { if (obj) Engine.pending.Add((obj, Engine.time + t)); }
 		public static void DontDestroyOnLoad(Object obj) { if (obj is Component c) obj = c.gameObject; if (obj is GameObject g) g.keep = true; }
-		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object =>
 			Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps.OfType<T>()).ToArray();
 

@@ -2,9 +2,12 @@
 // Application settings from the environment, Resources registered by the host or read from files,
 // SceneManager running the scene builders the host registered, Debug printing, JsonUtility.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace UnityEngine
 {
@@ -96,7 +99,28 @@ namespace UnityEngine
 	{
 		internal static readonly JsonSerializerOptions Fields = new JsonSerializerOptions { IncludeFields = true };
 		public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), Fields);
-		public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, Fields);
+		public static T FromJson<T>(string json) => (T)Read(JsonNode.Parse(json), typeof(T));
+
+		// As Unity's serializer reads: public fields of numbers, strings, [Serializable] classes, and arrays and lists of these.
+		static object Read(JsonNode node, Type type)
+		{
+			if (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				Type item = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+				IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+				foreach (JsonNode n in node.AsArray()) list.Add(Read(n, item));
+				if (!type.IsArray) return list;
+				Array array = Array.CreateInstance(item, list.Count);
+				list.CopyTo(array, 0);
+				return array;
+			}
+			if (type.IsPrimitive || type == typeof(string)) return node.Deserialize(type);
+			if (!type.IsDefined(typeof(SerializableAttribute), false)) return null;
+			object o = Activator.CreateInstance(type);
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+				if (node[f.Name] is JsonNode value && Read(value, f.FieldType) is object v) f.SetValue(o, v);
+			return o;
+		}
 	}
 }
 
