@@ -13,7 +13,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Commands
 {
-	public const string Help = "click PATH [COUNT] | type PATH TEXT | toggle PATH on|off | down PATH | up PATH | drag PATH TARGET | stick X Y | pad X | action NAME | trigger PATH OTHER | untrigger PATH OTHER | collide PATH OTHER | uncollide PATH OTHER | event PATH NAME | room+ NAME | player+ NAME | player- NAME | wait SECONDS | show [PATH] | quit";
+	public const string Help = "click PATH [COUNT] | type PATH TEXT | toggle PATH on|off | down PATH | up PATH | drag PATH TARGET | stick X Y | pad X [Y] | action NAME | trigger PATH OTHER | untrigger PATH OTHER | collide PATH OTHER | uncollide PATH OTHER | event PATH NAME | room+ NAME | player+ NAME | player- NAME | sync PATH | wait SECONDS | show [PATH] | quit";
 
 	public static bool Quitting;
 
@@ -63,8 +63,8 @@ public static class Commands
 				TouchControls.MobileInput.SetAxis("Joystick", new Vector2(Num(a), Num(b)));
 				return "joystick " + a + " " + b;
 			case "pad":
-				TouchControls.MobileInput.SetAxis("Touchpad", new Vector2(Num(a), 0));
-				return "touchpad " + a;
+				TouchControls.MobileInput.SetAxis("Touchpad", new Vector2(Num(a), b == null ? 0 : Num(b)));
+				return "touchpad " + a + " " + (b ?? "0");
 			case "action":
 				TouchControls.MobileInput.Press(a);
 				return "action " + a;
@@ -77,18 +77,26 @@ public static class Commands
 				Find(a).SendMessage(cmd == "collide" ? "OnCollisionEnter" : "OnCollisionExit", new Collision(Find(b).GetComponent<Collider>()));
 				return cmd + " " + a + " with " + b;
 			case "event":
+				// Unity sends an animation event only to the object that plays the animation.
+				if (Find(a).GetComponent<Animator>() == null)
+					throw new InvalidOperationException(a + " plays no animation");
 				Find(a).SendMessage(b);
 				return "event " + b + " on " + a;
 			case "room+":
 				PhotonNetwork.AddRemoteRoom(a, new ExitGames.Client.Photon.Hashtable { { "name", a }, { "map", "remote-" + a } });
 				return "room " + a + " is open";
 			case "player+":
-				// Set as that client's PhotonManager would before joining.
-				PhotonNetwork.RemotePlayerJoins(a).SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "Skin", 1 }, { "CanBuild", false }, { "CanDestroy", false } });
+				// Set as that client's PhotonManager would before joining; then its GameManager.SpawnPlayer instantiates the player prefab.
+				PhotonPlayer player = PhotonNetwork.RemotePlayerJoins(a);
+				player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "Skin", 1 }, { "CanBuild", false }, { "CanDestroy", false } });
+				PhotonNetwork.RemoteInstantiate(player, "Player", Vector3.zero, Quaternion.identity);
 				return a + " joined";
 			case "player-":
 				PhotonNetwork.RemotePlayerLeaves(a);
 				return a + " left";
+			case "sync":
+				object[][] written = PhotonNetwork.Sync(Find(a).GetComponent<PhotonView>());
+				return "synced " + a + ": wrote " + Values(written[0]) + "; copy wrote " + Values(written[1]);
 			case "wait":
 				Engine.Advance(Num(a));
 				return "waited " + a + " s";
@@ -109,6 +117,17 @@ public static class Commands
 	static float Num(string s)
 	{
 		return float.Parse(s, CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>A value as the invariant culture writes it.</summary>
+	static string Str(object value)
+	{
+		return Convert.ToString(value, CultureInfo.InvariantCulture);
+	}
+
+	static string Values(object[] values)
+	{
+		return "[" + string.Join(", ", values.Select(Str)) + "]";
 	}
 
 	/// <summary>
@@ -265,6 +284,20 @@ public static class Commands
 		Text text = go.GetComponent<Text>();
 		if (text != null)
 			sb.Append(" \"").Append(text.text).Append('"');
+		TextMesh mesh = go.GetComponent<TextMesh>();
+		if (mesh != null)
+			sb.Append(" \"").Append(mesh.text).Append("\" facing ").Append(t.rotation.eulerAngles);
+		Camera camera = go.GetComponent<Camera>();
+		if (camera != null)
+			sb.Append(" camera ").Append(camera.clearFlags).Append(" mask ").Append(camera.cullingMask).Append(" fog ")
+				.Append(Str(RenderSettings.fogStartDistance)).Append('-').Append(Str(RenderSettings.fogEndDistance));
+		Animator animator = go.GetComponent<Animator>();
+		if (animator != null)
+		{
+			sb.Append(" animator");
+			foreach (AnimatorControllerParameter p in animator.parameters)
+				sb.Append(' ').Append(p.name).Append('=').Append(p.type == AnimatorControllerParameterType.Bool ? Str(animator.GetBool(p.name)) : Str(animator.GetFloat(p.name)));
+		}
 		Image image = go.GetComponent<Image>();
 		if (image != null)
 		{

@@ -1,8 +1,10 @@
 // Stands in for Photon PUN (Photon, PhotonNetwork, PhotonView, ExitGames.Client.Photon.Hashtable):
-// one in-process room service, no networking. Remote rooms and players are made by the host.
+// one in-process room service, no networking. Remote rooms and players are made by the host, and the host
+// has the service do for another client what it would: make a remote player's objects, sync a view's copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
@@ -91,6 +93,7 @@ public class Room
 	internal List<PhotonPlayer> players = new List<PhotonPlayer>();
 	internal PhotonPlayer master;
 	internal int lastId;
+	internal readonly List<(int viewID, string methodName, object[] parameters)> buffered = new List<(int, string, object[])>();
 
 	internal Room(string name, Hashtable properties, PhotonPlayer creator)
 	{
@@ -110,6 +113,10 @@ public class PhotonView : UnityEngine.MonoBehaviour
 {
 	public int viewID;
 	public int ownerId; // 0: a scene object, held by the master client
+	// Noted by PhotonNetwork.Instantiate: the prefab, the first view id of that instantiation and the observed parts.
+	internal string prefabName;
+	internal int instantiationId;
+	internal IPunObservable[] observed;
 
 	public bool isMine { get { return ownerId == 0 ? PhotonNetwork.isMasterClient : ownerId == PhotonNetwork.player.ID; } }
 	public PhotonPlayer owner
@@ -129,10 +136,18 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	}
 
 	// Runs here for the targets that include the local client; the other clients are not in this process.
+	// A buffered one is kept in the room for those who get this view later.
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
+		if (target == PhotonTargets.AllBuffered && PhotonNetwork.room != null)
+			PhotonNetwork.room.buffered.Add((viewID, methodName, parameters));
 		if (target == PhotonTargets.MasterClient && !PhotonNetwork.isMasterClient)
 			return;
+		Receive(methodName, parameters);
+	}
+
+	internal void Receive(string methodName, object[] parameters)
+	{
 		foreach (UnityEngine.MonoBehaviour b in GetComponents<UnityEngine.MonoBehaviour>())
 			PhotonNetwork.Call(b, methodName, parameters);
 	}
@@ -210,6 +225,13 @@ public static class PhotonNetwork
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
 	{
+		return Instantiate(prefabName, position, rotation, player.ID, lastViewId + 1);
+	}
+
+	// The prefab made with its views numbered from firstId and owned by ownerId; each view notes the prefab, that first
+	// id and its observed parts (the IPunObservable components on it and below it, short of another view).
+	private static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int ownerId, int firstId)
+	{
 		GameObject prefab = Resources.Load(prefabName) as GameObject;
 		if (prefab == null || room == null)
 		{
@@ -218,14 +240,21 @@ public static class PhotonNetwork
 		}
 		// Set on the prefab while cloning so the clone's Awake sees its id and owner, then put back.
 		PhotonView[] views = prefab.GetComponentsInChildren<PhotonView>(true);
-		foreach (PhotonView v in views)
+		for (int i = 0; i < views.Length; i++)
 		{
-			v.viewID = ++lastViewId;
-			v.ownerId = player.ID;
+			views[i].viewID = firstId + i;
+			views[i].ownerId = ownerId;
 		}
+		lastViewId = Math.Max(lastViewId, firstId + views.Length - 1);
 		GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
 		foreach (PhotonView v in views)
 			v.viewID = v.ownerId = 0;
+		foreach (PhotonView v in go.GetComponentsInChildren<PhotonView>(true))
+		{
+			v.prefabName = prefabName;
+			v.instantiationId = firstId;
+			v.observed = v.GetComponentsInChildren<IPunObservable>(true).Where(o => ((Component)o).GetComponentInParent<PhotonView>(true) == v).ToArray();
+		}
 		return go;
 	}
 
@@ -245,6 +274,51 @@ public static class PhotonNetwork
 		PhotonPlayer p = new PhotonPlayer { NickName = nickName };
 		room.Add(p);
 		return p;
+	}
+
+	// Host API: what a remote player's PhotonNetwork.Instantiate makes on this client, owned by that player.
+	public static GameObject RemoteInstantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
+	{
+		return Instantiate(prefabName, position, rotation, owner.ID, lastViewId + 1);
+	}
+
+	// Host API: what another client does with a view's state. The view's observed parts write one stream; that client's
+	// copy (from the same prefab, with the same ids and owner, the view's buffered RPCs replayed to it, as a late joiner
+	// gets them) reads it and writes its own state back; then the copy goes. Returns both writes.
+	public static object[][] Sync(PhotonView view)
+	{
+		if (view == null || view.prefabName == null)
+			throw new InvalidOperationException("no view made by PhotonNetwork.Instantiate");
+		object[] sent = Serialize(view.observed, null);
+		PhotonPlayer local = player;
+		player = new PhotonPlayer { ID = room.lastId + 1 }; // that client: neither the owner nor the master
+		try
+		{
+			GameObject copy = Instantiate(view.prefabName, view.transform.position, view.transform.rotation, view.ownerId, view.instantiationId);
+			PhotonView[] views = copy.GetComponentsInChildren<PhotonView>(true);
+			PhotonView twin = Array.Find(views, v => v.viewID == view.viewID);
+			foreach (var rpc in room.buffered.Where(r => r.viewID == view.viewID).ToArray())
+				twin.Receive(rpc.methodName, rpc.parameters);
+			Serialize(twin.observed, sent);
+			object[] back = Serialize(twin.observed, null);
+			Engine.Kill(copy);
+			foreach (PhotonView v in views)
+				Engine.Kill(v.gameObject);
+			return new[] { sent, back };
+		}
+		finally
+		{
+			player = local;
+		}
+	}
+
+	// The parts write into a new stream, or read the incoming data.
+	private static object[] Serialize(IPunObservable[] parts, object[] incoming)
+	{
+		PhotonStream stream = new PhotonStream(incoming == null, incoming);
+		foreach (IPunObservable part in parts)
+			part.OnPhotonSerializeView(stream, new PhotonMessageInfo());
+		return stream.ToArray();
 	}
 
 	public static void RemotePlayerLeaves(string nickName)
@@ -273,6 +347,10 @@ public static class PhotonNetwork
 			r.master = r.players[0];
 		if (r != room)
 			return;
+		// The objects the player made go with it.
+		foreach (PhotonView v in UnityEngine.Object.FindObjectsOfType<PhotonView>())
+			if (v.ownerId == p.ID)
+				UnityEngine.Object.Destroy(v.gameObject);
 		if (switched)
 			Send("OnMasterClientSwitched", r.master);
 	}

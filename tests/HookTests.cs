@@ -13,10 +13,10 @@ public class HookTests : Harness
 	{
 		Run("click Slot0/Item", "down ActionButton", "wait 1");
 		Assert.True(Get<Image>("HookPower").fillAmount > 0.6f);
-		Run("up ActionButton", "wait 2");
+		Run("up ActionButton", "wait 1.4");
 		Assert.Null(Hook1.parent);
 		Assert.True(Reach > 8);
-		Run("collide Hook1 Sea");
+		Run("trigger Hook1 Sea", "collide Hook1 Sea");
 		Assert.InRange(Hook1.position.y, -0.2f, 0.2f);
 	}
 

@@ -111,9 +111,11 @@ public class SessionTests : Saved
 	}
 
 	[Fact]
-	public void CameraModeIsKeptAcrossRestartsAndDanceCycles()
+	public void LookingUpTakesTheCameraUnderWaterAndCameraModeIsKeptAcrossRestartsAndDanceCycles()
 	{
 		StartGame();
+		Run("pad 0 1", "wait 1", "pad 0");
+		Assert.Equal(CameraClearFlags.SolidColor, Get<Camera>("Camera").clearFlags);
 		Run("click CameraButton");
 		Assert.True(PlayerPrefab.Properties.isAiming);
 		Animator man = Get<Animator>("Man");

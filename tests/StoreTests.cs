@@ -54,6 +54,7 @@ public class StoreTests : Harness
 	{
 		StartGame();
 		BuyAll();
+		Assert.Equal("error: Player plays no animation", Commands.Run("event Player AddResourcesPack"));
 		Assert.Equal(0, Bag.GetItemCount("Axe3"));
 		Assert.Equal(0, Bag.GetItemCount("Wood"));
 		Assert.True(Stats.IsDeath);

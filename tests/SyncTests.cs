@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class SyncTests : Harness
 {
@@ -22,43 +22,38 @@ public class SyncTests : Harness
 	static IPunObservable[] Parts(GameObject go) => go.GetComponentsInChildren<MonoBehaviour>(true).OfType<IPunObservable>().ToArray();
 
 	/// <summary>
-	/// For every networked part: a state of distinct values of the written types is read into one copy;
-	/// what it writes must be that state, and so must a second copy's write after reading it (four
-	/// rounds, so any two bools differ in one of them).
+	/// For every networked part: its object takes a state of distinct values of the written types and is synced;
+	/// the room service's copy (the selected hook's id replayed from the buffered RPC) must write back that state
+	/// (four rounds, so any two bools differ in one of them).
 	/// </summary>
 	[Fact]
-	public void EveryPartReadsBackWhatItWrote()
+	public void EveryPartsCopyReadsBackWhatItWasSent()
 	{
 		StartGame();
+		Run("click Slot0/Item");
 		HashSet<Type> done = new HashSet<Type>();
-		string[] paths = new[] { "Player", "Shark", "Prefabs/Items/ItemBox" }.Concat(Catalog.Buildables.Select(p => "Prefabs/" + p.itemName)).ToArray();
-		foreach (string path in paths)
+		GameObject[] objects = new[] { Find("Player"), Find("Shark") }.Concat(new[] { "Items/ItemBox" }.Concat(Catalog.Buildables.Select(p => p.itemName))
+			.Select(n => PhotonNetwork.Instantiate("Prefabs/" + n, new Vector3(100, 0, 100), Quaternion.identity, 0))).ToArray();
+		Engine.Frame();
+		foreach (GameObject go in objects)
 		{
-			GameObject prefab = Resources.Load(path) as GameObject;
-			if (Parts(prefab).All(p => done.Contains(p.GetType())))
+			IPunObservable[] parts = Parts(go);
+			if (parts.All(p => done.Contains(p.GetType())))
 				continue;
-			GameObject a = Object.Instantiate(prefab), b = Object.Instantiate(prefab);
-			Engine.Frame();
-			foreach (Hook h in a.GetComponentsInChildren<Hook>().Concat(b.GetComponentsInChildren<Hook>()))
-				h.HookID = 2;
-			IPunObservable[] pa = Parts(a), pb = Parts(b);
-			for (int i = 0; i < pa.Length; i++)
+			done.UnionWith(parts.Select(p => p.GetType()));
+			object[][] shapes = parts.Select(Write).ToArray();
+			Assert.DoesNotContain(shapes, shape => shape.Length == 0);
+			go.name = "Synced";
+			for (int round = 0; round < 4; round++)
 			{
-				if (!done.Add(pa[i].GetType()))
-					continue;
-				object[] shape = Write(pa[i]);
-				Assert.NotEmpty(shape);
-				for (int round = 0; round < 4; round++)
-				{
-					object[] state = shape.Select((v, n) => v is bool ? (object)((n >> round & 1) == 1) : v is int ? n + 1 + round
-						: v is float ? (object)((n + 1 + round) / 32f) : "s" + n + round).ToArray();
-					Read(pa[i], state);
-					object[] sent = Write(pa[i]);
-					Read(pb[i], sent);
-					Assert.Equal(state, sent);
-					Assert.Equal(state, Write(pb[i]));
-				}
+				object[][] states = shapes.Select(shape => shape.Select((v, n) => v is bool ? (object)((n >> round & 1) == 1) : v is int ? n + 1 + round
+					: v is float ? (object)((n + 1 + round) / 32f) : "s" + n + round).ToArray()).ToArray();
+				for (int i = 0; i < parts.Length; i++)
+					Read(parts[i], states[i]);
+				string sent = "[" + string.Join(", ", states.SelectMany(s => s).Select(v => Convert.ToString(v, CultureInfo.InvariantCulture))) + "]";
+				Assert.Equal("synced Synced: wrote " + sent + "; copy wrote " + sent, Run("sync Synced"));
 			}
+			go.name = "Done";
 		}
 		Type[] all = typeof(Hook).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(IPunObservable).IsAssignableFrom(t)).ToArray();
 		Assert.Equal(all.OrderBy(t => t.Name), done.OrderBy(t => t.Name));

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -17,10 +18,13 @@ public class VisualTests : Saved
 		Assert.Equal(-1, cam.cullingMask);
 		Assert.Equal(CameraClearFlags.Skybox, cam.clearFlags);
 
-		// Another player's name tag (PlayerSetup leaves NickToFace on for remote copies) turns to the camera.
-		Get<NickToFace>("Nickname").enabled = true;
-		Run("pad 1", "wait 0.5");
-		Assert.True(cam.transform.forward == Find("Nickname").transform.forward);
+		// Another player's avatar: its name tag (PlayerSetup leaves NickToFace on for remote copies) turns to the
+		// camera, and the avatar goes when the player leaves.
+		Run("player+ Bob", "pad 1", "wait 0.5");
+		Assert.Equal("Bob", Get<TextMesh>("Nickname#2").text);
+		Assert.True(cam.transform.forward == Find("Nickname#2").transform.forward);
+		Run("player- Bob");
+		Assert.Throws<ArgumentException>(() => Find("Nickname#2"));
 
 		Assert.Equal("Parts", Find("Wall").transform.parent.name);
 		Assert.False(Find("Parts").activeSelf);

@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics: raycasts against the world bounding boxes of active, enabled colliders;
 // rigidbodies keep their state and the fixed step moves them by velocity and gravity, a falling one
-// landing on the solid collider below it. No contact detection: the host sends the collision messages.
+// landing on the solid collider below it, with friction. No contact detection: the host sends the
+// collision messages.
 
 namespace UnityEngine
 {
@@ -50,12 +51,14 @@ namespace UnityEngine
 			}
 		}
 
-		// The one contact kept: a falling body with a solid collider stops on top of a solid collider below it.
+		// The one contact kept: a falling body with a solid collider stops on top of a solid collider below it, and
+		// friction (Unity's default 0.6 times the vertical speed the contact takes) slows its sideways speed.
 		static float Landing(Rigidbody rb, float fall)
 		{
 			Collider own = System.Array.Find(rb.GetComponents<Collider>(), c => !c.isTrigger && c.enabled);
 			if (own == null) return fall;
 			Bounds b = own.bounds;
+			float stop = 0;
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			{
 				if (c.isTrigger || !c.enabled || c.GetComponentInParent<Rigidbody>() == rb) continue;
@@ -63,9 +66,11 @@ namespace UnityEngine
 				if (o.max.y <= b.min.y + 0.001f && o.max.y > b.min.y + fall && b.max.x > o.min.x && b.min.x < o.max.x && b.max.z > o.min.z && b.min.z < o.max.z)
 				{
 					fall = o.max.y - b.min.y;
-					rb.velocity.y = 0;
+					stop = -rb.velocity.y;
 				}
 			}
+			if (stop > 0)
+				rb.velocity = Vector3.MoveTowards(new Vector3(rb.velocity.x, 0, rb.velocity.z), Vector3.zero, 0.6f * stop);
 			return fall;
 		}
 	}

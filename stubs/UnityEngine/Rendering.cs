@@ -2,12 +2,21 @@
 // is drawn or heard. Meshes keep vertices and triangles so combining and bounds are real.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
 	public struct AnimatorStateInfo
 	{
 		public int fullPathHash;
+	}
+
+	public enum AnimatorControllerParameterType { Float = 1, Bool = 4 }
+
+	public class AnimatorControllerParameter
+	{
+		public string name;
+		public AnimatorControllerParameterType type;
 	}
 
 	public class Animator : Behaviour
@@ -21,6 +30,11 @@ namespace UnityEngine
 		public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0;
 		public void SetFloat(string name, float value) => floats[name] = value;
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
+
+		// There is no controller: its parameters are the ones set so far.
+		public AnimatorControllerParameter[] parameters =>
+			bools.Keys.Select(n => new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Bool })
+				.Concat(floats.Keys.Select(n => new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Float })).ToArray();
 
 		// A short name is taken as a state of the base layer.
 		public void Play(string stateName) => state.fullPathHash = StringToHash(stateName.Contains('.') ? stateName : "Base Layer." + stateName);
