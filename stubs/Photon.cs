@@ -284,7 +284,7 @@ public static class PhotonNetwork
 
 	// Host API: what another client does with a view's state. The view's observed parts write one stream; that client's
 	// copy (from the same prefab, with the same ids and owner, the view's buffered RPCs replayed to it, as a late joiner
-	// gets them) reads it and writes its own state back; then the copy goes. Returns both writes.
+	// gets them, and started) reads it and writes its own state back; then the copy goes. Returns both writes.
 	public static object[][] Sync(PhotonView view)
 	{
 		if (view == null || view.prefabName == null)
@@ -299,6 +299,7 @@ public static class PhotonNetwork
 			PhotonView twin = Array.Find(views, v => v.viewID == view.viewID);
 			foreach (var rpc in room.buffered.Where(r => r.viewID == view.viewID).ToArray())
 				twin.Receive(rpc.methodName, rpc.parameters);
+			Engine.Starts(copy.GetComponentsInChildren<UnityEngine.MonoBehaviour>(true));
 			Serialize(twin.observed, sent);
 			object[] back = Serialize(twin.observed, null);
 			Engine.Kill(copy);

@@ -58,4 +58,15 @@ public class SyncTests : Harness
 		Type[] all = typeof(Hook).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(IPunObservable).IsAssignableFrom(t)).ToArray();
 		Assert.Equal(all.OrderBy(t => t.Name), done.OrderBy(t => t.Name));
 	}
+
+	/// <summary>The copy is started before it reads, as a client's copy is: a woman's animator is set up in Start.</summary>
+	[Fact]
+	public void AWomansCopyReadsBackTheSame()
+	{
+		Register();
+		LogIn();
+		Run("click Woman", "type RoomName MyRaft", "click Create");
+		string[] writes = Run("sync Player").Split("; copy wrote ");
+		Assert.Equal(writes[0].Substring("synced Player: wrote ".Length), writes[1]);
+	}
 }

@@ -84,7 +84,7 @@ namespace UnityEngine
 			foreach (GameObject g in objects.ToArray()) SyncTree(g, false);
 		}
 
-		static void Starts() { foreach (MonoBehaviour b in behaviours.ToArray()) if (b.on && !b.started) { b.started = true; Call(b, "Start"); } }
+		internal static void Starts(IEnumerable<MonoBehaviour> some = null) { foreach (MonoBehaviour b in (some ?? behaviours).ToArray()) if (b.on && !b.started) { b.started = true; Call(b, "Start"); } }
 		static void Each(string m) { foreach (MonoBehaviour b in behaviours.ToArray()) if (b.on && b.started) Call(b, m); }
 
 		// Calls the first method of that name (0 or 1 parameter, any access) up the type chain; false if none.
