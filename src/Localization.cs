@@ -37,7 +37,10 @@ public static class Localization
 			{
 				table[entry.code] = new Dictionary<string, string>();
 				foreach (string line in entry.texts)
-					table[entry.code][line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+				{
+					int split = line.IndexOf('=');
+					table[entry.code][line.Substring(0, split)] = line.Substring(split + 1);
+				}
 			}
 		}
 

@@ -303,8 +303,6 @@ public static class PhotonNetwork
 			Serialize(twin.observed, sent);
 			object[] back = Serialize(twin.observed, null);
 			Engine.Kill(copy);
-			foreach (PhotonView v in views)
-				Engine.Kill(v.gameObject);
 			return new[] { sent, back };
 		}
 		finally
