@@ -89,6 +89,8 @@ public static class PlayerPrefab
 			c.isTrigger = true;
 			c.size = new Vector3(0.2f, 0.2f, 0.2f);
 			hooks[i].GetComponent<Rigidbody>().isKinematic = true;
+			// Light enough that a quick tap's power of 2 leaves Hook's 0.1 units around the rod in one step.
+			hooks[i].GetComponent<Rigidbody>().mass = 0.5f;
 			Set(hooks[i].GetComponent<Float>(), "itHook", true, "endlesslive", true);
 			hooks[i].SetActive(false);
 			Set(pc, "hook" + (i + 1) + "_M", hooks[i], "hook" + (i + 1) + "_W", hooks[i]);

@@ -13,7 +13,7 @@ public class HookTests : Harness
 	{
 		Run("click Slot0/Item", "down ActionButton", "wait 1");
 		Assert.True(Get<Image>("HookPower").fillAmount > 0.6f);
-		Run("up ActionButton", "wait 1.4");
+		Run("up ActionButton", "wait 2.2");
 		Assert.Null(Hook1.parent);
 		Assert.True(Reach > 8);
 		Run("trigger Hook1 Sea", "collide Hook1 Sea");
@@ -28,15 +28,30 @@ public class HookTests : Harness
 		PhotonNetwork.Instantiate("Prefabs/Items/Scrap", Hook1.position, Quaternion.identity, 0);
 		Run("wait 0.1", "collide Scrap Hook1");
 		Assert.Same(Hook1, Find("Scrap").transform.parent);
-		Run("wait 1");
+		Run("wait 2");
 		float far = Reach;
 		Run("down ActionButton", "wait 2");
 		Assert.True(Reach < far - 8);
-		Run("wait 2", "collide Hook1 Player", "wait 1", "up ActionButton");
+		Run("wait 5", "collide Hook1 Player", "wait 1", "up ActionButton");
 		Assert.Same(Find("Player/Hook").transform, Hook1.parent);
 		Run("trigger Player Scrap");
 		Assert.Equal(1, Bag.GetItemCount("Scrap"));
 		Assert.Contains("Scrap +1", MessageArray.message);
+	}
+
+	/// <summary>A quick tap throws, and a hook reeled in from the air keeps none of that flight's speed for the next tap.</summary>
+	[Fact]
+	public void ATapThrowsAsFarAfterAReelInFromTheAir()
+	{
+		StartGame();
+		Run("click Slot0/Item", "down ActionButton", "wait 0.05", "up ActionButton", "wait 0.5");
+		Assert.Null(Hook1.parent);
+		float z = Hook1.position.z;
+		Assert.True(Hook1.position.y > 0);
+		Run("collide Hook1 Player", "down ActionButton", "wait 3", "up ActionButton");
+		Assert.Same(Find("Player/Hook").transform, Hook1.parent);
+		Run("down ActionButton", "wait 0.05", "up ActionButton", "wait 0.5");
+		Assert.Equal(z, Hook1.position.z, 2);
 	}
 
 	[Fact]
@@ -46,7 +61,7 @@ public class HookTests : Harness
 		Run("click SettingsButton", "click AutoHookButton", "click SettingsCloseButton");
 		Assert.Contains("Auto hook on", Get<Text>("MessageText").text);
 		Throw();
-		Run("wait 1");
+		Run("wait 2");
 		float far = Reach;
 		Run("wait 2");
 		Assert.True(Reach < far - 5);

@@ -1,7 +1,7 @@
 // Stand-in for Unity's physics: raycasts against the world bounding boxes of active, enabled colliders;
-// rigidbodies keep their state and the fixed step moves them by velocity and gravity, a falling one
-// landing on the solid collider below it, with friction. No contact detection: the host sends the
-// collision messages.
+// rigidbodies keep their state (a kinematic one no velocity) and the fixed step moves them by velocity
+// and gravity, a falling one landing on the solid collider below it, with friction. No contact
+// detection: the host sends the collision messages.
 
 namespace UnityEngine
 {
@@ -131,11 +131,18 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public float mass = 1;
-		public bool isKinematic;
+		[SerializeField] bool kinematic;
 		public bool useGravity = true;
 		public Vector3 velocity;
 		public Vector3 centerOfMass;
 		[System.NonSerialized] internal Vector3 pushed;
+
+		// Only scripts move a kinematic body, so it keeps no velocity of its own for its next release.
+		public bool isKinematic
+		{
+			get => kinematic;
+			set { kinematic = value; if (value) velocity = pushed = Vector3.zero; }
+		}
 
 		public Vector3 position { get => transform.position; set => transform.position = value; }
 		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
