@@ -124,7 +124,7 @@ public class FirebaseAuthorization : MonoBehaviour
         }
     }
 
-    public void RegisterButtonPressed()
+    public async void RegisterButtonPressed()
     {
         informer.text = String.Empty;
         if (isRegistration)
@@ -137,6 +137,7 @@ public class FirebaseAuthorization : MonoBehaviour
             }
 
             Task task = FirebaseManager.instance.RegistrationFirebase(userEmail, userPassword, userNickname);
+            await Task.WhenAny(task);
             if (task.IsCanceled || task.IsFaulted)
             {
                 if (task.Exception.InnerExceptions.Count > 0)
@@ -159,7 +160,7 @@ public class FirebaseAuthorization : MonoBehaviour
         isRegistration = !isRegistration;
     }
 
-    public void LoginButtonPressed()
+    public async void LoginButtonPressed()
     {
         if (!isRegistration)
         {
@@ -173,6 +174,12 @@ public class FirebaseAuthorization : MonoBehaviour
             viewPanelObject.SetActive(false);
             overPanels.SetActive(false);
             loadingPanel.SetActive(true);
+            if (!task.IsCompleted)
+            {
+                informer.text = Localization.GetText("CONNECT");
+
+            }
+            await Task.WhenAny(task);
             if (task.IsCanceled || task.IsFaulted)
             {
                 if (task.Exception.InnerExceptions.Count > 0)
@@ -185,13 +192,6 @@ public class FirebaseAuthorization : MonoBehaviour
                 return;
             }
 
-            if (!task.IsCompleted)
-            {
-                informer.text = Localization.GetText("CONNECT");
-
-            }
-
-            
             if (rememberToggle.isOn)
             {
                 PlayerPrefs.SetString("eData", userEmail);
@@ -206,8 +206,8 @@ public class FirebaseAuthorization : MonoBehaviour
         else
         {
             SwitchToRegistration(false);
+            isRegistration = !isRegistration;
         }
-        isRegistration = !isRegistration;
     }
 
     public void LoginGPS()
@@ -240,9 +240,10 @@ public class FirebaseAuthorization : MonoBehaviour
         }
     }
 
-    public void SentButtonPressed()
+    public async void SentButtonPressed()
     {
         Task task = FirebaseManager.instance.PasswordRequest(userEmail);
+        await Task.WhenAny(task);
         if (task.IsCanceled || task.IsFaulted)
         {
             if (task.Exception.InnerExceptions.Count > 0)
@@ -303,7 +304,7 @@ public class FirebaseAuthorization : MonoBehaviour
 
     private bool IsValidEmail(string email)
     {
-        Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+        Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
         Match match = regex.Match(email);
         if (match.Success)
         {

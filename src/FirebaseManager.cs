@@ -33,20 +33,14 @@ public class FirebaseManager : MonoBehaviour
 			Destroy(gameObject);
 	}
 
-	public Task RegistrationFirebase(string email, string password, string nickname)
+	public async Task RegistrationFirebase(string email, string password, string nickname)
 	{
-		Task<FirebaseUser> task = auth.CreateUserWithEmailAndPasswordAsync(email, password);
-		if (!task.IsFaulted)
-			SavePlayer(task.Result, nickname);
-		return task;
+		SavePlayer(await auth.CreateUserWithEmailAndPasswordAsync(email, password), nickname);
 	}
 
-	public Task LoginFirebase(string email, string password)
+	public async Task LoginFirebase(string email, string password)
 	{
-		Task<FirebaseUser> task = auth.SignInWithEmailAndPasswordAsync(email, password);
-		if (!task.IsFaulted)
-			SignedIn(task.Result);
-		return task;
+		SignedIn(await auth.SignInWithEmailAndPasswordAsync(email, password));
 	}
 
 	public Task PasswordRequest(string email)
@@ -75,9 +69,10 @@ public class FirebaseManager : MonoBehaviour
 			});
 	}
 
-	private void SignIn(Credential credential)
+	private async void SignIn(Credential credential)
 	{
 		Task<FirebaseUser> task = auth.SignInWithCredentialAsync(credential);
+		await Task.WhenAny(task);
 		if (task.IsFaulted)
 			Debug.LogError(task.Exception.InnerExceptions[0].Message);
 		else

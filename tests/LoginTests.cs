@@ -18,6 +18,10 @@ public class LoginTests : Harness
 		Restart();
 		Assert.Contains("scene lobby", LogIn());
 		Assert.Equal("Sailor", PhotonNetwork.playerName);
+		Restart();
+		Register("Skipper", "skipper@example.info");
+		Assert.Equal("", Text("Informer"));
+		Assert.Contains("scene lobby", LogIn("skipper@example.info"));
 	}
 
 	[Fact]
