@@ -49,7 +49,7 @@ public class GameManager : PunBehaviour
             }
             combine.Combine();
         }
-        catch
+        catch (KeyNotFoundException)
         {
             sv = new Data(roomName);
             sv.builds.Add(new Info()

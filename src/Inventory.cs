@@ -640,9 +640,8 @@ public class Inventory : MonoBehaviour
         characterTypeId = PhotonManager.instance.HeroSkin;
         hookHandler = defaultBtn.GetComponent<HookHandler>();
         userId = FirebaseManager.instance.AuthId;
-        // Any failure while loading or applying the saved data sends control to the catch block.
-        // That block starts a fresh inventory, so a partly applied load is replaced by a new
-        // character state.
+        // Only a user with nothing saved gets the catch block's fresh inventory. Any other failure
+        // while loading or applying the saved data is not caught, so the saved data is kept.
         try
         {
             data = FirebaseManager.instance.LoadInventory(userId);
@@ -672,9 +671,9 @@ public class Inventory : MonoBehaviour
                     LoadItem(i);
             }
         }
-        catch
+        catch (KeyNotFoundException)
         {
-            // Fallback for a new user or failed load: empty data, one starting item taken from
+            // Fallback for a new user: empty data, one starting item taken from
             // template index 82, level 1, and a random spawn near the origin.
             data = new InventoryData();
             AddItem(itemsObject[82],0f);
@@ -748,7 +747,7 @@ public class Inventory : MonoBehaviour
     {
         int id = data.db_items[listIndex].item_id;
         // slot_id must be a valid index into slots. A saved slot that no longer exists throws, and
-        // Start then falls back to a fresh inventory.
+        // Start stops there with the saved data kept.
         Slot slot = slots[data.db_items[listIndex].slot_id];
         GameObject itemObject = Instantiate(itemPrefab);
         itemObject.transform.SetParent(slot.gameObject.transform);
@@ -1030,6 +1029,8 @@ public class Inventory : MonoBehaviour
             else
             {         
                 playerController.ChangeTool(tooltipItem.ItemName, false);
+                if (tooltipItem.IsEquiped)
+                    SetStats(tooltipItem, false);
                 for (int i = 0; i < items.Count; i++)
                 {
                     if (items[i].ItemSlot == tooltipItem.ItemSlot)
@@ -1149,7 +1150,7 @@ public class Inventory : MonoBehaviour
                         SetStats(draggedItem, true);
                     }
                 }
-                else if (slot.slotType != SlotType.None)
+                else if (slot.slotType != SlotType.None && slot.transform != originalSlot)
                     SetStats(draggedItem, true);
                 
                 draggedItem.transform.SetParent(slot.transform);
@@ -1162,9 +1163,9 @@ public class Inventory : MonoBehaviour
                 if (slot.transform.childCount != 0)
                 {
                     Item _item = slot.transform.GetChild(0).GetComponent<Item>();
-                    // An equipped piece cannot be swapped with a plain item, because the plain
-                    // item would land in the equipment slot.
-                    if (lastType != SlotType.None && _item.ItemEquipmentType == SlotType.None)
+                    // An equipped piece is swapped only with a piece of its own type, because the
+                    // other item would land in the equipment slot.
+                    if (lastType != SlotType.None && _item.ItemEquipmentType != lastType)
                         return;
 
                     _item.transform.SetParent(originalSlot);
@@ -1182,10 +1183,13 @@ public class Inventory : MonoBehaviour
                 draggedItem.transform.SetParent(slot.transform);                
             }
 
-            // A drop on an equipment slot of another type is refused, and ItemSlot is left
-            // unchanged, so EndDrag snaps the item back.
+            // A drop on an equipment slot of another type is refused: the item goes back to its
+            // slot and ItemSlot is left unchanged.
             if (draggedItem.ItemEquipmentType != slot.slotType && slot.slotType != SlotType.None)
+            {
+                draggedItem.transform.SetParent(originalSlot);
                 return;
+            }
 
             draggedItem.ItemSlot = slots.IndexOf(slot);
         }
@@ -1221,7 +1225,7 @@ public class Inventory : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts equipment into the slot of its type. Anything already in that slot is moved to the
+    /// Puts equipment into the slot of its type. Another item already in that slot is moved to the
     /// item's old parent and its bonuses are removed.
     /// </summary>
     void Equip(Item item)
@@ -1232,7 +1236,7 @@ public class Inventory : MonoBehaviour
             {            
                 if (slots[i].slotType == item.ItemEquipmentType)
                 {
-                    if (slots[i].transform.childCount != 0)
+                    if (slots[i].transform.childCount != 0 && item.ItemSlot != i)
                     {
                         Item _item = slots[i].transform.GetChild(0).GetComponent<Item>();
                         _item.ItemSlot = item.ItemSlot;

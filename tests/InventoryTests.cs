@@ -64,6 +64,16 @@ public class InventoryTests : Saved
 	}
 
 	[Fact]
+	public void ABagThatFailsToLoadIsNotSavedOverAsANewOne()
+	{
+		Play(new InventoryData { level = 3, db_items = { It("Wood", 5, 3), It("Axe1", 30), It("Leaves", 8, 4) } });
+		Run("quit");
+		InventoryData saved = FirebaseManager.instance.LoadInventory(FirebaseManager.instance.AuthId);
+		Assert.Equal(3, saved.level);
+		Assert.Equal(3, saved.db_items.Count);
+	}
+
+	[Fact]
 	public void AfterARemovalMovesAndEquipsAreSavedToTheirOwnEntries()
 	{
 		Play(new InventoryData { db_items = { It("Wood", 5), It("Axe1", 6), It("ManShirt", 7) } });
@@ -96,6 +106,23 @@ public class InventoryTests : Saved
 		Assert.Equal("ManShirt", In("Body Slot").ItemName);
 		Assert.Equal("Defence: 2.0%", Defence);
 		Assert.Equal(0, Bag.HealthRegenerationValue);
+		Run("drag Item#4 Slot6", "drag Item#4 Body Slot", "drag Slot7/Item Slot0", "drag Slot0/Item Head Slot");
+		Assert.Equal("ManShirt", In("Body Slot").ItemName);
+		Assert.Equal("ManCap", In("Slot6").ItemName);
+		Assert.Equal("Defence: 2.0%", Defence);
+		Assert.Equal(2, In("Slot0").ItemCount);
+	}
+
+	[Fact]
+	public void TooltipUseKeepsAndDropTakesOffTheBonusesOfAPieceDraggedOnItsSlot()
+	{
+		Play(new InventoryData { db_items = { It("ManShirt", 5), It("ManCap", 6) } });
+		Run("click InventoryButton", "click Slot5/Item", "drag Slot5/Item Body Slot", "click UseButton");
+		Assert.Equal("Defence: 2.0%", Defence);
+		Assert.True(Find("Man/ManShirt").activeSelf);
+		Run("click Slot6/Item", "drag Slot6/Item Head Slot", "click DropButton");
+		Assert.Equal("Defence: 2.0%", Defence);
+		Assert.False(Find("Man/ManCap").activeSelf);
 	}
 
 	[Fact]

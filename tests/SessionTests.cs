@@ -82,6 +82,13 @@ public class SessionTests : Saved
 	}
 
 	[Fact]
+	public void ASavedPartThatCannotBeMadeLeavesTheSavedRaftStored()
+	{
+		Play(new InventoryData(), Part("Floor", 4, 4), Part("Tower", 6, 4));
+		Assert.Equal(new[] { "Floor", "Tower" }, FirebaseManager.instance.LoadMap(FirebaseManager.instance.AuthId).builds.Select(b => b.name));
+	}
+
+	[Fact]
 	public void StickWalksSprintsAndSwimsJumpIsOncePer18SecondsAndClimbsOntoAFloor()
 	{
 		StartGame();
