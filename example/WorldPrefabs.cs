@@ -69,6 +69,7 @@ public static class WorldPrefabs
 		GameObject particle = Build.Node("WoodParticle", go.transform);
 		Build.Set(go.GetComponent<SharkController>(), "woodParticle", particle);
 		go.GetComponent<Animation>().clip = new AnimationClip { name = "SharkIdle" };
+		go.GetComponent<Animation>().AddClip(new AnimationClip { name = "SharkDie", length = 3 }, "SharkDie");
 		GameObject head = Build.Node("Head", go.transform, typeof(SharkHead));
 		head.transform.localPosition = new Vector3(0, 0, 1.5f);
 		Box(head, new Vector3(0.6f, 0.6f, 0.6f), Vector3.zero, true);

@@ -79,7 +79,7 @@ public class Abserb : Photon.PunBehaviour {
 		inventory.TakeItem("Wood", rnd*reward);
 		MessageArray.message.Add(Localization.GetText("Wood") + " +" + rnd*reward);
 
-		int rnd1 = Random.Range(1,2);
+		int rnd1 = Random.Range(1,3);
 		inventory.TakeItem("Scrap", rnd1*reward);
 		MessageArray.message.Add(Localization.GetText("Scrap") + " +" + rnd1*reward);
 
@@ -159,6 +159,8 @@ public class Abserb : Photon.PunBehaviour {
     	if(Advertisement.IsReady("video")) {
 			ShowOptions options = new ShowOptions() { resultCallback = HandleVideoResult };
 			Advertisement.Show("video", options);
+		} else {
+			BarrelLoot(1);
 		}
 	}
 
@@ -168,8 +170,10 @@ public class Abserb : Photon.PunBehaviour {
 				BarrelLoot(2);
 				break;
 			case ShowResult.Skipped:
+				BarrelLoot(1);
 				break;
 			case ShowResult.Failed:
+				BarrelLoot(1);
 				break;
 		}
 	}

@@ -86,7 +86,7 @@ public class Fishing : MonoBehaviour
 
                     if (fishingTime < 21.0f)
                     {
-                        rigidbody.AddForce(-tFloat.position * 0.002f, ForceMode.Impulse);
+                        rigidbody.AddForce(-tFloat.up * 0.002f, ForceMode.Impulse);
                     }
                     else
                     {

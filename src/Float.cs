@@ -219,7 +219,7 @@ public class Float : Photon.PunBehaviour
         if (other.transform.tag == "Island")
         {
             onIsland = false;
-            _rigidbody.isKinematic = true;
+            _rigidbody.isKinematic = false;
         }
     }
 

@@ -27,8 +27,9 @@ public class MeshCombine : MonoBehaviour {
 		List<GameObject> tempResultGOs = new List<GameObject>();
 
 		for (int i = 0; i < meshFilters.Length; i++) {
-			Material[] mats = meshFilters [i].GetComponent<MeshRenderer> ().sharedMaterials;
-			if (mats == null) {
+			MeshRenderer meshRenderer = meshFilters [i].GetComponent<MeshRenderer> ();
+			Material[] mats = meshRenderer == null ? null : meshRenderer.sharedMaterials;
+			if (mats == null || mats.Length == 0) {
 				continue;
 			}
 
@@ -42,6 +43,9 @@ public class MeshCombine : MonoBehaviour {
 			}
 
 			Material mat = mats [0];
+			if (mat == null) {
+				continue;
+			}
 
 			// Create Look-Up entry for the current material
 			if (materialsToMeshFilters.ContainsKey(mat)) {
@@ -94,6 +98,8 @@ public class MeshCombine : MonoBehaviour {
 			resultGO.transform.position = oldPos;
 
 			resultGO.transform.SetParent (transform);
+		} else {
+			sourceGO.transform.position = oldPos;
 		}
 	}
 }

@@ -140,8 +140,10 @@ public class PlayerController : Photon.PunBehaviour, IPunObservable
         // until the owner's skinID arrives.
         Init(skinID);
 
-        // Sends the starting bed state as a buffered RPC, so players who join later replay it.
-        PlayerSleep(inBed);
+        // The owner sends the starting bed state as a buffered RPC, so players who join later replay it.
+        if (photonView.isMine) {
+            PlayerSleep(inBed);
+        }
     }
 
     /// <summary>

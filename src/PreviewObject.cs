@@ -7,6 +7,7 @@ public class PreviewObject : MonoBehaviour
 	private Material previewGreen;
 	[HideInInspector] public List<Collider> col = new List<Collider> ();
 	private LayerMask checkLayer;
+	private int waterCount;
 	private bool isBuildable;
 	public bool IsBuildiable { get { return isBuildable; } }
 
@@ -38,6 +39,7 @@ public class PreviewObject : MonoBehaviour
 
 		if (other.gameObject.layer == 4) 
 		{
+			waterCount++;
 			checkLayer = 4;
 		}
 	}
@@ -49,7 +51,7 @@ public class PreviewObject : MonoBehaviour
 			col.Remove (other);
 		}
 
-		if (other.gameObject.layer == 4) 
+		if (other.gameObject.layer == 4 && --waterCount == 0) 
 		{
 			checkLayer = 0;
 		}

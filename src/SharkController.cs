@@ -18,6 +18,7 @@ public class SharkController : Photon.PunBehaviour, IPunObservable
 	private float waypointTimer;
 	private float attackTimer;
 	private Vector3 newWaypointlocation;
+	private Coroutine respawn;
 	public float SharkHealth
 	{
 		get
@@ -108,6 +109,7 @@ public class SharkController : Photon.PunBehaviour, IPunObservable
 		woodParticle.SetActive(false);
 		audioSource.enabled = false;
 		playerIsTarget = false;
+		respawn = null;
 	}
 	
 	void Update() 
@@ -190,7 +192,10 @@ public class SharkController : Photon.PunBehaviour, IPunObservable
 				dmgCount = 0;
 				isAttack = false;
 				isAttackPlayer = false;
-				StartCoroutine(SpawnNewShark());
+				if (respawn == null)
+				{
+					respawn = StartCoroutine(SpawnNewShark());
+				}
 			}
 			break;
 		}

@@ -89,6 +89,19 @@ public class HookTests : Harness
 		Assert.Equal(1, Bag.GetItemCount("Fish"));
 	}
 
+	/// <summary>Far out at sea, a bite tugs the float where it lies.</summary>
+	[Fact]
+	public void ABiteFarOutKeepsTheFloatInPlace()
+	{
+		StartGame();
+		Bag.TakeItem("Rog", 1);
+		Run("stick 0 1", "wait 16", "stick 0 0", "click Slot1/Item", "click ActionButton", "wait 20");
+		Vector3 cast = Find("FloatChild_M").transform.position;
+		Run("wait 2");
+		Assert.True(Find("CatchButton").activeSelf);
+		Assert.Equal(cast.z, Find("FloatChild_M").transform.position.z, 2);
+	}
+
 	/// <summary>
 	/// A sunk item rises (lift twice its weight at density 500), and welding its voxels down to two
 	/// shares the same total lift among fewer points.
@@ -112,5 +125,16 @@ public class HookTests : Harness
 		Assert.Equal(bodies[0].velocity.y, bodies[1].velocity.y, 4);
 		Engine.Advance(3);
 		Assert.True(bodies[0].position.y > -2);
+	}
+
+	/// <summary>An item that leaves an island floats up again.</summary>
+	[Fact]
+	public void AnItemOffAnIslandFloatsAgain()
+	{
+		StartGame();
+		new GameObject("Island", typeof(BoxCollider)).tag = "Island";
+		PhotonNetwork.Instantiate("Prefabs/Items/Wood", new Vector3(50, -5, 50), Quaternion.identity, 0);
+		Run("wait 0.1", "collide Wood Island", "uncollide Wood Island", "wait 3");
+		Assert.True(Find("Wood").transform.position.y > -2);
 	}
 }

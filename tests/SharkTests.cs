@@ -58,4 +58,13 @@ public class SharkTests : Harness
 		Assert.NotNull(Find("SharkMeat"));
 		Assert.Equal(100, Shark.SharkHealth);
 	}
+
+	/// <summary>The death clip ends long before the shark comes back: one death drops one meat.</summary>
+	[Fact]
+	public void OneDeathDropsOneMeat()
+	{
+		StationTests.StartOn(StationTests.Part("Spikes", 4));
+		Run(Enumerable.Repeat("trigger Shark Spikes", 200).Append("wait 25").ToArray());
+		Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "SharkMeat(Clone)");
+	}
 }

@@ -49,7 +49,11 @@ namespace UnityEngine
 		}
 	}
 
-	public class AnimationClip : Object { }
+	public class AnimationClip : Object
+	{
+		// How long one play of the clip lasts (Unity's read-only length); 0: it plays until another is played.
+		public float length;
+	}
 
 	public class AnimationState
 	{
@@ -60,17 +64,28 @@ namespace UnityEngine
 	{
 		public AnimationClip clip;
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		[SerializeField] List<AnimationClip> clips = new List<AnimationClip>();
 		string playing;
+		float end;
 
 		public AnimationState this[string name] => states.TryGetValue(name, out AnimationState s) ? s : states[name] = new AnimationState();
 
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			clip.name = newName;
+			clips.Add(clip);
+		}
+
+		// A clip with a length stops at its end, as one that plays once does.
 		public bool Play(string animation)
 		{
 			playing = animation;
+			AnimationClip c = clips.Find(x => x.name == animation);
+			end = c != null && c.length > 0 ? Time.time + c.length : float.MaxValue;
 			return true;
 		}
 
-		public bool IsPlaying(string name) => enabled && playing == name;
+		public bool IsPlaying(string name) => enabled && playing == name && Time.time < end;
 	}
 
 	public class AudioClip : Object { }
