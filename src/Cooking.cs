@@ -72,9 +72,9 @@ public class Cooking : PunBehaviour, IPunObservable
 
 	private void Start()
 	{
-		// A fire that is already working when spawned is replayed to everyone as a buffered RPC so
-		// that late joiners see it.
-		if (ImWorking)
+		// The master client replays a fire that is already working when spawned to everyone as a
+		// buffered RPC so that late joiners see it.
+		if (ImWorking && PhotonNetwork.isMasterClient)
 		{
 			photonView.RPC("Switch", PhotonTargets.AllBuffered, craftedItem.SomeBoolValue, craftedItem.SomeFloatValue, craftedItem.SomeIntValue);
 		}
@@ -118,9 +118,13 @@ public class Cooking : PunBehaviour, IPunObservable
 		// The collider is turned off and on around the reset, which makes the physics system
 		// re-register it.
 		collider.enabled = false;
+		StopAllCoroutines();
+		if (PhotonNetwork.isMasterClient)
+			PhotonNetwork.RemoveRPCs(photonView);
 		ImWorking = switcher;
 		WorkProgress = 0f;
 		CookType = 0;
+		fireObject.SetActive(false);
 		fishObject.SetActive(false);
 		meatObject.SetActive(false);
 		potatoObject.SetActive(false);

@@ -43,9 +43,13 @@ public class Filtr : Photon.PunBehaviour, IPunObservable
     void Off(bool switcher)
     {
         collider.enabled = false;
+        StopAllCoroutines();
+        if (PhotonNetwork.isMasterClient)
+            PhotonNetwork.RemoveRPCs(photonView);
         ImWorking = switcher;
         WorkProgress = 0f;
         collider.enabled = true;
+        fireObject.SetActive(false);
         bobObject.SetActive(false);
     }
 
@@ -94,7 +98,7 @@ public class Filtr : Photon.PunBehaviour, IPunObservable
     // Use this for initialization
     void Start ()
     {
-        if (ImWorking)
+        if (ImWorking && PhotonNetwork.isMasterClient)
             photonView.RPC("Switch", PhotonTargets.AllBuffered, craftedItem.SomeBoolValue, craftedItem.SomeFloatValue);
     }
 

@@ -29,19 +29,17 @@ public class FishTrap : Photon.PunBehaviour, IPunObservable
     }
 
     /// <summary>
-    /// Every client that starts this sends Switch to all, so each running client restarts its own
-    /// fill coroutine.
+    /// Every client that starts this runs its own fill coroutine.
     /// </summary>
     void Start()
     {
         if (ImWorking)
         {
-            photonView.RPC("Switch", PhotonTargets.All,
-                                craftedItem.SomeBoolValue, craftedItem.SomeFloatValue);
+            StartCoroutine(Switch(craftedItem.SomeBoolValue, craftedItem.SomeFloatValue));
         }
         else
         {
-            photonView.RPC("Switch", PhotonTargets.All, true, 0.0f);
+            StartCoroutine(Switch(true, 0.0f));
         }
     }
 
@@ -75,6 +73,7 @@ public class FishTrap : Photon.PunBehaviour, IPunObservable
     [PunRPC]
     void Off(bool switcher)
     {
+        StopAllCoroutines();
         ImWorking = switcher;
         WorkProgress = 0.0f;
         fishObject.SetActive(false);

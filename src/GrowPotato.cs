@@ -32,9 +32,9 @@ public class GrowPotato : PunBehaviour, IPunObservable {
 
     void Start()
     {
-        // Resumes growth from the stored progress; AllBuffered also replays the call to players
-        // who join later.
-        if (ImWorking)
+        // The master client resumes growth from the stored progress; AllBuffered also replays the
+        // call to players who join later.
+        if (ImWorking && PhotonNetwork.isMasterClient)
         photonView.RPC("Switch", PhotonTargets.AllBuffered, craftedItem.SomeBoolValue, craftedItem.SomeFloatValue);
     }
 
@@ -56,7 +56,7 @@ public class GrowPotato : PunBehaviour, IPunObservable {
         if (switcher && !ImWorking)
             photonView.RPC("Switch", PhotonTargets.AllBuffered, switcher, 0.0f);
         else if (ImWorking)
-            photonView.RPC("Switch", PhotonTargets.AllBuffered, switcher, 0.0f);
+            photonView.RPC("Switch", PhotonTargets.AllBuffered, false, 0.0f);
     }
 
     [PunRPC]
@@ -75,6 +75,9 @@ public class GrowPotato : PunBehaviour, IPunObservable {
             collider.enabled = false;
         }
         else {
+            StopAllCoroutines();
+            if (PhotonNetwork.isMasterClient)
+                PhotonNetwork.RemoveRPCs(photonView);
             WorkProgress = 0.0f;
             potatoObj.localScale = Vector3.zero;
             collider.enabled = false;

@@ -45,8 +45,8 @@ public class Growing : PunBehaviour, IPunObservable {
 
     void Start()
     {
-        // Resumes growth from the stored progress after load or spawn.
-        if (IsGrowing)
+        // The master client resumes growth from the stored progress after load or spawn.
+        if (IsGrowing && PhotonNetwork.isMasterClient)
             photonView.RPC("Switch", PhotonTargets.AllBuffered, craftedItem.SomeBoolValue, craftedItem.SomeFloatValue);
     }
 
@@ -70,6 +70,9 @@ public class Growing : PunBehaviour, IPunObservable {
 
     [PunRPC]
     void CutTree(bool switcher){
+        StopAllCoroutines();
+        if (PhotonNetwork.isMasterClient)
+            PhotonNetwork.RemoveRPCs(photonView);
         IsGrowing = switcher;
         WorkProgress = 0.0f;
         // Only the master client spawns the dropped palm, and only if none is already parented

@@ -258,6 +258,13 @@ public static class PhotonNetwork
 		return go;
 	}
 
+	// As PUN: the view's owner or the master client takes the view's buffered RPCs out of the room.
+	public static void RemoveRPCs(PhotonView targetPhotonView)
+	{
+		if (room != null && (targetPhotonView.isMine || isMasterClient))
+			room.buffered.RemoveAll(r => r.viewID == targetPhotonView.viewID);
+	}
+
 	public static void Destroy(GameObject targetGo)
 	{
 		UnityEngine.Object.Destroy(targetGo);

@@ -62,6 +62,47 @@ public class StationTests : Harness
 		Assert.True(Find("WaterWhell/Wheel").activeSelf);
 	}
 
+	/// <summary>
+	/// Taking the product out while the station's last step still runs: that run is over, so it neither shows the
+	/// product again nor puts out the next run's fire.
+	/// </summary>
+	[Fact]
+	public void TakingTheProductEndsTheStationsRun()
+	{
+		StartOn(Part("Cooking", 0, true, 1, 1), Part("Filter", 0, true, 1), Part("FishTrap", 0, true, 1), Part("PotatoTree", 0, true, 1));
+		Bag.TakeItem("Fish", 1);
+		Bag.TakeItem("BobSea", 1);
+		foreach (string station in new[] { "Cooking", "Filter", "FishTrap", "PotatoTree" })
+			Near(station);
+		Assert.False(Find("Cooking/Fire").activeSelf || Find("Filter/Fire").activeSelf);
+		Near("Cooking", "CookFishButton");
+		Near("Filter");
+		Run("wait 30");
+		Assert.True(Find("Cooking/Fire").activeSelf && Find("Filter/Fire").activeSelf);
+		Assert.False(Find("FishTrap/Fish").activeSelf);
+		Assert.Equal(Vector3.zero, Find("PotatoTree/Potato").transform.localScale);
+	}
+
+	/// <summary>
+	/// A cut palm stays tagged, so its replanted sapling can be cut (this palm stands where the axe's ray is low enough to
+	/// reach it); that cut ends its growth, and the palm can be planted again.
+	/// </summary>
+	[Fact]
+	public void ACutSaplingStaysCut()
+	{
+		Info palm = Part("PalmTree", 4, true, 1);
+		palm.position[0] = 0.08f;
+		StartOn(palm);
+		Run("wait 26");
+		Bag.TakeItem("Axe3", 1);
+		Bag.TakeItem("Seed", 1);
+		Run("click QuickBar/Slot1/Item", "click ActionButton 4");
+		Near("PalmTree");
+		Run("wait 230", "click QuickBar/Slot1/Item", "click ActionButton 4", "wait 26");
+		Assert.Equal(Vector3.zero, Find("PalmTree/Palm").transform.localScale);
+		Assert.Equal(0, Get<Growing>("PalmTree").WorkProgress);
+	}
+
 	[Fact]
 	public void ToolsCutPalmsLightTorchesAndWearOut()
 	{

@@ -50,6 +50,8 @@ namespace UnityEngine
 			return c;
 		}
 
+		public void StopAllCoroutines() => Engine.Stop(this);
+
 		public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Engine.time + time));
 	}
 

@@ -161,7 +161,7 @@ namespace UnityEngine
 			if (deep) foreach (Transform k in g.transform.kids.ToArray()) SyncTree(k.gameObject);
 		}
 
-		static void Stop(MonoBehaviour b)
+		internal static void Stop(MonoBehaviour b)
 		{
 			foreach (Coroutine c in routines) if (c.owner == b) c.done = true;
 			routines.RemoveAll(c => c.done);
