@@ -83,6 +83,7 @@ public class Growing : PunBehaviour, IPunObservable {
             go.transform.localPosition = Vector3.zero;
         }
         palmObj.localScale = Vector3.zero;
+        palmObj.tag = "Untagged";
     }
 
 
@@ -101,7 +102,7 @@ public class Growing : PunBehaviour, IPunObservable {
                 yield return new WaitForSeconds(25);
             }
             palmObj.localScale = Vector3.one;
-            // The tag is set only once fully grown.
+            // The tag is set only once fully grown; CutTree takes it off.
             palmObj.tag = "Palm";
 
         }

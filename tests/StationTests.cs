@@ -84,11 +84,11 @@ public class StationTests : Harness
 	}
 
 	/// <summary>
-	/// A cut palm stays tagged, so its replanted sapling can be cut (this palm stands where the axe's ray is low enough to
-	/// reach it); that cut ends its growth, and the palm can be planted again.
+	/// A cut palm loses its tag, so the axe can't cut its replanted sapling (this palm stands where the axe's ray is low
+	/// enough to reach it): the sapling grows on and no second palm drops.
 	/// </summary>
 	[Fact]
-	public void ACutSaplingStaysCut()
+	public void ACutPalmsSaplingCannotBeCut()
 	{
 		Info palm = Part("PalmTree", 4, true, 1);
 		palm.position[0] = 0.08f;
@@ -97,10 +97,12 @@ public class StationTests : Harness
 		Bag.TakeItem("Axe3", 1);
 		Bag.TakeItem("Seed", 1);
 		Run("click QuickBar/Slot1/Item", "click ActionButton 4");
+		Run("trigger Player PalmPosition/Palm", "wait 0.1");
+		Assert.Equal(0, Find("PalmTree/PalmPosition").transform.childCount);
 		Near("PalmTree");
 		Run("wait 230", "click QuickBar/Slot1/Item", "click ActionButton 4", "wait 26");
-		Assert.Equal(Vector3.zero, Find("PalmTree/Palm").transform.localScale);
-		Assert.Equal(0, Get<Growing>("PalmTree").WorkProgress);
+		Assert.True(Find("PalmTree/Palm").transform.localScale.x > 0);
+		Assert.Equal(0, Find("PalmTree/PalmPosition").transform.childCount);
 	}
 
 	[Fact]
