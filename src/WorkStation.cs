@@ -43,12 +43,16 @@ public abstract class WorkStation : Photon.PunBehaviour, IPunObservable
 	#region RPCs
 
 	/// <summary>
-	/// Resets the state; toggling the collider makes the player's trigger see the station anew.
+	/// Ends the run and resets the state; toggling the collider makes the player's trigger see the
+	/// station anew. The master client clears the view's buffered calls, so they don't pile up.
 	/// </summary>
 	[PunRPC]
 	protected void Off(bool switcher)
 	{
 		collider.enabled = false;
+		StopAllCoroutines();
+		if (PhotonNetwork.isMasterClient)
+			PhotonNetwork.RemoveRPCs(photonView);
 		ImWorking = switcher;
 		WorkProgress = 0f;
 		workingObject.SetActive(false);
@@ -89,11 +93,12 @@ public abstract class WorkStation : Photon.PunBehaviour, IPunObservable
 	}
 
 	/// <summary>
-	/// A station saved while working resumes from its progress, buffered for late joiners.
+	/// The master client resumes a station saved while working from its progress, buffered for late
+	/// joiners.
 	/// </summary>
 	private void Start()
 	{
-		if (ImWorking)
+		if (ImWorking && PhotonNetwork.isMasterClient)
 			photonView.RPC("Switch", PhotonTargets.AllBuffered, ImWorking, WorkProgress);
 	}
 

@@ -69,16 +69,19 @@ public class StationTests : Harness
 	[Fact]
 	public void TakingTheProductEndsTheStationsRun()
 	{
-		StartOn(Part("Cooking", 0, true, 1, 1), Part("Filter", 0, true, 1), Part("FishTrap", 0, true, 1), Part("PotatoTree", 0, true, 1));
+		StartOn(Part("Cooking", 0, true, 1, 1), Part("Filter", 0, true, 1), Part("FishTrap", 0, true, 1), Part("PotatoTree", 0, true, 1),
+			Part("Sawmill", 0, true, 1));
 		Bag.TakeItem("Fish", 1);
 		Bag.TakeItem("BobSea", 1);
-		foreach (string station in new[] { "Cooking", "Filter", "FishTrap", "PotatoTree" })
+		Bag.TakeItem("Log", 1);
+		foreach (string station in new[] { "Cooking", "Filter", "FishTrap", "PotatoTree", "Sawmill" })
 			Near(station);
 		Assert.False(Find("Cooking/Fire").activeSelf || Find("Filter/Fire").activeSelf);
 		Near("Cooking", "CookFishButton");
 		Near("Filter");
+		Near("Sawmill");
 		Run("wait 30");
-		Assert.True(Find("Cooking/Fire").activeSelf && Find("Filter/Fire").activeSelf);
+		Assert.True(Find("Cooking/Fire").activeSelf && Find("Filter/Fire").activeSelf && Find("Sawmill/Working").activeSelf);
 		Assert.False(Find("FishTrap/Fish").activeSelf);
 		Assert.Equal(Vector3.zero, Find("PotatoTree/Potato").transform.localScale);
 	}
