@@ -168,7 +168,7 @@ public class Building : Photon.PunBehaviour
 		{
 			PhotonNetwork.Destroy (currentPreview.gameObject);
 		}
-		GameObject go = (GameObject)PhotonNetwork.Instantiate ("Preview/" + currentObject.preview.name, currentPosition, Quaternion.Euler (currentRotation), 0);
+		GameObject go = PhotonNetwork.Instantiate ("Preview/" + currentObject.preview.name, currentPosition, Quaternion.Euler (currentRotation), 0);
 		go.transform.SetParent (raftHolder);
 		currentPreview = go.transform;
 	}

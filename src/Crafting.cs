@@ -94,7 +94,7 @@ public class Crafting : MonoBehaviour
 			
 			if (crafts [i].isCraft || crafts [i].isPaid) 
 			{
-				GameObject obj = Instantiate (craftPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity) as GameObject;
+				GameObject obj = Instantiate (craftPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity);
 				switch (crafts [i].itemClass) 
 				{
 				case ItemClass.Components:
