@@ -268,9 +268,6 @@ public class FirebaseAuthorization : MonoBehaviour
 
     private void SwitchToRegistration(bool _state)
     {
-        bool state = true;
-
-
         if (_state == false)
         {
             nicknameObject.SetActive(false);
@@ -287,7 +284,7 @@ public class FirebaseAuthorization : MonoBehaviour
             }
 
         }
-        else if (_state == state)
+        else if (_state)
         {
             nicknameObject.SetActive(true);
             rememberObject.SetActive(false);
