@@ -132,17 +132,17 @@ public class FirebaseManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Copies each live crafted item's values into its entry of sv.builds, found as
+	/// Copies each live crafted item's values into its entry of map.builds, found as
 	/// GameManager.RpcRemoveBlock finds it (name before "(Clone)" and local position), then saves.
 	/// </summary>
-	public void SaveProperties(string masterId, List<CraftedItem> craftedItems, Data sv)
+	public void SaveProperties(string masterId, List<CraftedItem> craftedItems, Data map)
 	{
 		foreach (CraftedItem item in craftedItems)
 		{
 			if (item == null)
 				continue;
 			string name = item.name.Split(new char[] { '(' })[0];
-			foreach (Info i in sv.builds)
+			foreach (Info i in map.builds)
 			{
 				if (i.name.Equals(name) && new Vector3(i.position[0], i.position[1], i.position[2]) == item.transform.localPosition)
 				{
@@ -153,7 +153,7 @@ public class FirebaseManager : MonoBehaviour
 				}
 			}
 		}
-		SaveMap(masterId, sv);
+		SaveMap(masterId, map);
 	}
 
 	/// <summary>Records the suspicious scrap count for a check of the account.</summary>

@@ -15,7 +15,7 @@ public class GameManager : PunBehaviour
     private string roomName;
     private MeshCombine combine;
     private Transform raftHolder;
-    private Data sv;
+    private Data map;
 
     public static List<CraftedItem> craftedItems;
 
@@ -38,10 +38,10 @@ public class GameManager : PunBehaviour
 
         try
         {
-            sv = FirebaseManager.instance.LoadMap(masterId);
-            if(!sv.name.Equals(roomName))
+            map = FirebaseManager.instance.LoadMap(masterId);
+            if(!map.name.Equals(roomName))
                 FirebaseManager.instance.SaveRoomName(masterId, roomName); //Update room name in DB
-            foreach(Info i in sv.builds)
+            foreach(Info i in map.builds)
             {
                 InstantiateBuilds(i.name, new Vector3(i.position[0], i.position[1], i.position[2]),
                     new Vector3(i.rotation[0], i.rotation[1], i.rotation[2]),
@@ -51,8 +51,8 @@ public class GameManager : PunBehaviour
         }
         catch (KeyNotFoundException)
         {
-            sv = new Data(roomName);
-            sv.builds.Add(new Info()
+            map = new Data(roomName);
+            map.builds.Add(new Info()
             {
                 name = "Floor",
                 position = new float[] { 0, 0, 2 },
@@ -61,7 +61,7 @@ public class GameManager : PunBehaviour
                 someBool = false,
                 someInt = 0
             });
-            sv.builds.Add(new Info()
+            map.builds.Add(new Info()
             {
                 name = "Floor",
                 position = new float[] { 2, 0, 2 },
@@ -70,7 +70,7 @@ public class GameManager : PunBehaviour
                 someBool = false,
                 someInt = 0
             });
-            FirebaseManager.instance.SaveMap(masterId, sv);
+            FirebaseManager.instance.SaveMap(masterId, map);
             InstantiateBuilds("Floor", new Vector3(0, 0, 2), Vector3.zero, 0, false, 0, string.Empty);
             InstantiateBuilds("Floor", new Vector3(2, 0, 2), Vector3.zero, 0, false, 0, string.Empty);
         }
@@ -132,19 +132,19 @@ public class GameManager : PunBehaviour
         Vector3 objectRotation, float _floatVal, bool _boolVal, int _intVal, string _stringVal)
 	{
         GameObject newNetObj = PhotonNetwork.Instantiate("Prefabs/" + objectName, objectPosition, Quaternion.Euler(objectRotation), 0);
-        CraftedItem temp = newNetObj.GetComponent<CraftedItem>();
+        CraftedItem craftedItem = newNetObj.GetComponent<CraftedItem>();
         if (newNetObj.isStatic)
             newNetObj.transform.SetParent(raftHolder.GetChild(0));
         else
 		{
-            temp.SomeBoolValue = _boolVal;
-            temp.SomeFloatValue = _floatVal;
-            temp.SomeIntValue = _intVal;
-            temp.SomeStringValue = _stringVal;
-            temp.GMScript = this;
+            craftedItem.SomeBoolValue = _boolVal;
+            craftedItem.SomeFloatValue = _floatVal;
+            craftedItem.SomeIntValue = _intVal;
+            craftedItem.SomeStringValue = _stringVal;
+            craftedItem.GMScript = this;
             newNetObj.transform.SetParent(raftHolder);
 		}
-        craftedItems.Add(temp);
+        craftedItems.Add(craftedItem);
         newNetObj.transform.localPosition = objectPosition;
         newNetObj.transform.localScale = Vector3.one;
     }
@@ -153,7 +153,7 @@ public class GameManager : PunBehaviour
     {
         float[] pos = { _pos.x, _pos.y, _pos.z };
         float[] rot = { _rot.x, _rot.y, _rot.z };
-        sv.builds.Add(new Info()
+        map.builds.Add(new Info()
         {
             name = _name,
             position = pos,
@@ -174,23 +174,23 @@ public class GameManager : PunBehaviour
         {
             if (objToDelete.GetComponent<CraftedItem>())
             {
-                CraftedItem temp = objToDelete.GetComponent<CraftedItem>();
-                temp.RemoveCraft();
-                if (craftedItems.Contains(temp))
-                    craftedItems.Remove(temp);
+                CraftedItem craftedItem = objToDelete.GetComponent<CraftedItem>();
+                craftedItem.RemoveCraft();
+                if (craftedItems.Contains(craftedItem))
+                    craftedItems.Remove(craftedItem);
             }
             PhotonNetwork.Destroy(objToDelete.gameObject);
         }
         else
             return;
 
-        string temp1 = name.Split(new char[] { '(' })[0];
-        for (int i = sv.builds.Count - 1; i >= 0; i--)
+        string baseName = name.Split(new char[] { '(' })[0];
+        for (int i = map.builds.Count - 1; i >= 0; i--)
         {
-            Vector3 temp2 = new Vector3(sv.builds[i].position[0], sv.builds[i].position[1], sv.builds[i].position[2]);
-            if (sv.builds[i].name.Equals(temp1) && temp2 == pos)
+            Vector3 savedPosition = new Vector3(map.builds[i].position[0], map.builds[i].position[1], map.builds[i].position[2]);
+            if (map.builds[i].name.Equals(baseName) && savedPosition == pos)
             {
-                sv.builds.RemoveAt(i);
+                map.builds.RemoveAt(i);
                 SaveData();
             }
         }
@@ -206,7 +206,7 @@ public class GameManager : PunBehaviour
         if (PhotonNetwork.isMasterClient)
         {
             print("Save Map");
-            FirebaseManager.instance.SaveProperties(masterId, craftedItems, sv);
+            FirebaseManager.instance.SaveProperties(masterId, craftedItems, map);
         }
 	}
     private void SpawnPlayer(GameObject _prefab)
