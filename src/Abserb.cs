@@ -68,9 +68,9 @@ public class Abserb : Photon.PunBehaviour {
 				break;
 		}
 		// Get PhotonView and destroy
-		PhotonView photonView = gObject.GetComponent<PhotonView>();
-		if(photonView != null) {
-			this.photonView.RPC("RpcDestroyItem", PhotonTargets.MasterClient, photonView.viewID);
+		PhotonView itemView = gObject.GetComponent<PhotonView>();
+		if(itemView != null) {
+			photonView.RPC("RpcDestroyItem", PhotonTargets.MasterClient, itemView.viewID);
 		}
 	}
 
@@ -96,10 +96,10 @@ public class Abserb : Photon.PunBehaviour {
 	}
 
 	[PunRPC]
-	void RpcDestroyItem(int obj) {
-		PhotonView tempObject = PhotonView.Find(obj);
-		if(tempObject != null && tempObject.gameObject.layer == 10)
-			PhotonNetwork.Destroy(tempObject.gameObject);
+	void RpcDestroyItem(int viewID) {
+		PhotonView itemView = PhotonView.Find(viewID);
+		if(itemView != null && itemView.gameObject.layer == 10)
+			PhotonNetwork.Destroy(itemView.gameObject);
 	}
 
 	public void SpawnItem(string _name, Vector3 _pos, float deterioration) {

@@ -18,12 +18,12 @@ public class CharacterClothes : Photon.PunBehaviour {
 
 	[PunRPC]
 	void RpcClothActivation(string _name, SlotType _equipType, CharacterType _charType, bool _enable) {
-		GameObject[] tempArray;
+		GameObject[] clothes;
 		if(_charType == CharacterType.Man) {
-			tempArray = manClothes;
+			clothes = manClothes;
 			if(_equipType == SlotType.Legs) manDefault.SetActive(!_enable);
 		} else {
-			tempArray = womanClothes;
+			clothes = womanClothes;
 			if(_equipType == SlotType.Body) {
 				womanDefaultLif.SetActive(!_enable);
 			} else if(_equipType == SlotType.Legs) {
@@ -33,9 +33,9 @@ public class CharacterClothes : Photon.PunBehaviour {
 			}
 		}
 
-		for(int a = 0; a < tempArray.Length; a++) {
-			if(tempArray[a].name == _name) {
-				tempArray[a].SetActive(_enable);
+		for(int a = 0; a < clothes.Length; a++) {
+			if(clothes[a].name == _name) {
+				clothes[a].SetActive(_enable);
 			}
 		}
 	}

@@ -301,9 +301,9 @@ public class Float : Photon.PunBehaviour
 
 
     [PunRPC]
-    void RpcDestroyObject(int obj)
+    void RpcDestroyObject(int viewID)
     {
-        PhotonView other = PhotonView.Find(obj);
+        PhotonView other = PhotonView.Find(viewID);
         // Destroys only if the id names this object's own view.
         if (other != null && other == photonView)
         {
@@ -372,8 +372,8 @@ public class Float : Photon.PunBehaviour
 
     static bool PointIsInsideMeshCollider(Collider c, Vector3 p)
     {
-        Vector3[] _d = new Vector3[] { Vector3.up, Vector3.down, Vector3.left, Vector3.right, Vector3.forward, Vector3.back };
-        foreach (Vector3 d in _d)
+        Vector3[] directions = new Vector3[] { Vector3.up, Vector3.down, Vector3.left, Vector3.right, Vector3.forward, Vector3.back };
+        foreach (Vector3 d in directions)
         {
             RaycastHit hit;
             // A point counts as inside only if rays cast from WATER_DENSITY units away hit the

@@ -247,24 +247,24 @@ public class PlayerUI : MonoBehaviour
 			Image canBuild = playerGO.transform.GetChild(2).GetComponent<Image>();
 			Image canDestroy = playerGO.transform.GetChild(3).GetComponent<Image>();
 
-			EventTrigger.Entry entry = new EventTrigger.Entry();
-			entry.eventID = EventTriggerType.PointerClick;
+			EventTrigger.Entry buildEntry = new EventTrigger.Entry();
+			buildEntry.eventID = EventTriggerType.PointerClick;
 			// The lambda captures this iteration's player and image, because the foreach variable
 			// is new on each pass.
-			entry.callback.AddListener((eventData) => { this.SetPlayerProperty(player, "CanBuild", canBuild); });
-			playerGO.transform.GetChild(2).GetComponent<EventTrigger>().triggers.Add(entry);
+			buildEntry.callback.AddListener((eventData) => { this.SetPlayerProperty(player, "CanBuild", canBuild); });
+			playerGO.transform.GetChild(2).GetComponent<EventTrigger>().triggers.Add(buildEntry);
 
-			EventTrigger.Entry entry1 = new EventTrigger.Entry();
-			entry1.eventID = EventTriggerType.PointerClick;
-			entry1.callback.AddListener((eventData) => { this.SetPlayerProperty(player, "CanDestroy", canDestroy); });
-			playerGO.transform.GetChild(3).GetComponent<EventTrigger>().triggers.Add(entry1);
+			EventTrigger.Entry destroyEntry = new EventTrigger.Entry();
+			destroyEntry.eventID = EventTriggerType.PointerClick;
+			destroyEntry.callback.AddListener((eventData) => { this.SetPlayerProperty(player, "CanDestroy", canDestroy); });
+			playerGO.transform.GetChild(3).GetComponent<EventTrigger>().triggers.Add(destroyEntry);
 
-			EventTrigger.Entry entry2 = new EventTrigger.Entry();
-			entry2.eventID = EventTriggerType.PointerClick;
+			EventTrigger.Entry removeEntry = new EventTrigger.Entry();
+			removeEntry.eventID = EventTriggerType.PointerClick;
 			// Closing the connection removes the player from the room; the row is destroyed at
 			// once without waiting for the leave callback.
-			entry2.callback.AddListener((eventData) => { PhotonNetwork.CloseConnection(player); Destroy(playerGO); });
-			playerGO.transform.GetChild(4).GetComponent<EventTrigger>().triggers.Add(entry2);
+			removeEntry.callback.AddListener((eventData) => { PhotonNetwork.CloseConnection(player); Destroy(playerGO); });
+			playerGO.transform.GetChild(4).GetComponent<EventTrigger>().triggers.Add(removeEntry);
 
 			playersList.Add(playerGO);
 
