@@ -261,7 +261,7 @@ public class Building : Photon.PunBehaviour
 		{
 			if (inventory.GetItemCount (buildingElements [currentIndex].name) >= 1) 
 			{
-				StartCoroutine (CanBuilding ());
+				StartCoroutine (PlaceBuilding ());
 				inventory.SetItemCount (buildingElements [currentIndex].name, -1);
 			}
 
@@ -277,7 +277,7 @@ public class Building : Photon.PunBehaviour
 		}
 	}
 
-	private IEnumerator CanBuilding ()
+	private IEnumerator PlaceBuilding ()
 	{
 		gameManager.CallRpcInstantiate (currentObject.name, currentPosition, currentRotation);
 		yield return new WaitForSeconds (0.1f);

@@ -117,7 +117,7 @@ public class PlayerController : Photon.PunBehaviour, IPunObservable
     [SerializeField] private GameObject float_W;
     [SerializeField] private GameObject floatChild_W;
 
-    private float canJump;
+    private float nextJumpTime;
 
     private void Awake() {
         motor = GetComponent<PlayerMotor>();
@@ -203,13 +203,13 @@ public class PlayerController : Photon.PunBehaviour, IPunObservable
 
         if (characterProperties.freezView) {
             //Camera rotation
-            float rotVert = TouchControls.MobileInput.GetAxis("Touchpad").x;
-            float rotHor = rotVert * characterProperties.turnSpeed;
-            motor.Rotate(rotHor);
+            float turnInput = TouchControls.MobileInput.GetAxis("Touchpad").x;
+            float turnAngle = turnInput * characterProperties.turnSpeed;
+            motor.Rotate(turnAngle);
         }
 
         //Jumping
-        if (TouchControls.MobileInput.GetAction("Jump", TouchControls.EActionEvent.Click) && characterProperties.isGround && Time.time > canJump) {
+        if (TouchControls.MobileInput.GetAction("Jump", TouchControls.EActionEvent.Click) && characterProperties.isGround && Time.time > nextJumpTime) {
             animator.SetBool("jump", true);
             animator.SetFloat("work", 0f);
             characterProperties.isJumping = true;
@@ -217,7 +217,7 @@ public class PlayerController : Photon.PunBehaviour, IPunObservable
             motor.Jump(characterProperties.jumpHeight);
             // Together with the isGround check, blocks a new jump for 1.8 seconds after the last
             // one.
-            canJump = Time.time + 1.8f;
+            nextJumpTime = Time.time + 1.8f;
         }
     }
 
