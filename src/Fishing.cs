@@ -15,7 +15,7 @@ public class Fishing : MonoBehaviour
     private LineRenderer lineRenderer;
     private Animator animator;
     private Button catched;
-    private PhotonView pw;
+    private PhotonView floatView;
 
     /// <summary>
     /// Expects the float as child 0, carrying a Rigidbody and PhotonView.
@@ -27,7 +27,7 @@ public class Fishing : MonoBehaviour
         lineRenderer = GetComponent<LineRenderer>();
         animator = defaultBtn.GetComponent<Animator>();
         catched = defaultBtn.GetComponent<Button>();
-        pw = tFloat.GetComponent<PhotonView>();
+        floatView = tFloat.GetComponent<PhotonView>();
     }
 
     // Use this for initialization
@@ -49,7 +49,7 @@ public class Fishing : MonoBehaviour
     void LateUpdate()
     {
         // Only the float's owner drives physics and timing; every client still draws the line.
-        if (pw.isMine)
+        if (floatView.isMine)
         {
             if (fishing)
             {

@@ -1494,7 +1494,7 @@ public class Inventory : MonoBehaviour
     /// <summary>
     /// Button shown last, so the next call can hide it.
     /// </summary>
-    GameObject previewButton;
+    GameObject previousButton;
 
     /// <summary>
     /// Shows or hides the context action for nameBtn. It first clears all previous tool, build,
@@ -1512,7 +1512,7 @@ public class Inventory : MonoBehaviour
         playerController.ChangeTool(string.Empty, false);
         playerController.AnimatorPlay(0f,false);
         if (hookHandler.enabled) hookHandler.enabled = false;
-        if (previewButton != null) previewButton.SetActive(false);
+        if (previousButton != null) previousButton.SetActive(false);
         if (!nameBtn.Contains("Build")) building.IsBuilding = false;
         if (nameBtn != null)
         {
@@ -2340,12 +2340,12 @@ public class Inventory : MonoBehaviour
         if (objectButton != null)
         {
             // While building is active, a hide request leaves the button visible and does not
-            // replace previewButton.
+            // replace previousButton.
             if (!state && building.IsBuilding) { }
             else
             {
                 objectButton.SetActive(state);
-                previewButton = objectButton;
+                previousButton = objectButton;
             }
         }
     }

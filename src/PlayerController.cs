@@ -317,7 +317,7 @@ public class PlayerController : Photon.PunBehaviour, IPunObservable
         animator.SetFloat("work", 0f);
     }
 
-    private GameObject previewTool;
+    private GameObject previousTool;
     public void ChangeTool(string name, bool state) {
         // Buffered so players who join later see the currently held tool.
         photonView.RPC("RpcChangeTool", PhotonTargets.AllBuffered, name, state, skinID);
@@ -328,8 +328,8 @@ public class PlayerController : Photon.PunBehaviour, IPunObservable
         GameObject tool = null;
 
         // Any tool switch, including a hide request, first hides the previously shown tool.
-        if (previewTool != null) {
-            previewTool.SetActive(false);
+        if (previousTool != null) {
+            previousTool.SetActive(false);
         }
 
         // With state false no new tool is chosen, so the call only hides the previous one.
@@ -439,7 +439,7 @@ public class PlayerController : Photon.PunBehaviour, IPunObservable
 
         if (tool != null) {
             tool.SetActive(state);
-            previewTool = tool;
+            previousTool = tool;
         }
     }
 
