@@ -170,8 +170,6 @@ public class Abserb : Photon.PunBehaviour {
 				BarrelLoot(2);
 				break;
 			case ShowResult.Skipped:
-				BarrelLoot(1);
-				break;
 			case ShowResult.Failed:
 				BarrelLoot(1);
 				break;
